@@ -1,0 +1,144 @@
+using System;
+using System.Configuration.Install;
+using System.Data.SqlClient;
+using System.Reflection;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using System.ServiceProcess;
+using System.Threading;
+using FirebirdSql.Data.FirebirdClient;
+using Nehta.VendorLibrary.Common;
+using Nehta.VendorLibrary.PCEHR;
+using Nehta.VendorLibrary.PCEHR.PCEHRProfile;
+using RenleRio.Messaging;
+using RenleRio.Messaging.Argus;
+using Renmera.Common;
+
+namespace RenleRio
+{
+    /// <summary>
+    /// Windows service host. The name set in beforeInstall depends on the executable's file name.
+    /// </summary>
+    public class ClinicalService : ServiceBase
+    {
+        public static string serviceName { get; set; }
+        public static string displayName { get; set; }
+        public static string serviceDescription { get; set; }
+
+        public static void beforeInstall()
+        {
+
+            // An executable named RenmeraV2ClinicalService.exe installs under the V2 names, which
+            // lets two copies run side by side. Any other file name gets the default names.
+            if (Assembly.GetExecutingAssembly().Location.EndsWith("RenmeraV2ClinicalService.exe", StringComparison.CurrentCultureIgnoreCase))
+            {
+                displayName = "Renmera V2 Clinical Service";
+                serviceDescription = "RenleRio";
+                serviceName = "RenmeraV2ClinicalService";
+                return;
+            }
+
+            displayName = "RenmeraClinical";
+            serviceDescription = "RenleRio";
+            serviceName = "RenmeraClinical";
+
+        }
+        private const int DaysSinceCurrent = 3;
+        /// <summary>
+        /// The value is in milliseconds: 300000 ms is 5 minutes.
+        /// </summary>
+        private const int TimerInterval = 300000;//300000 5 minutes
+        private ServiceHost _serviceHost;
+        private JobThread _jobThread;
+        private ErxNotification _erxNotification;
+        private Thread _messagingCapabilitiesThread;
+        private MessagingCapabilities _messagingCapabilities;
+        private ArgusSMDStatusTracking _argusSMDStatusTracking;
+        private string _iniLocation;
+        private System.ComponentModel.IContainer components;
+
+        private void ThreadMessagingCapabilities() 
+        { 
+            _messagingCapabilities = new MessagingCapabilities();
+            _messagingCapabilities.PublishAllDatabases();
+        }
+
+        public ClinicalService()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Event handler for when service is stopping. Close database and set Log to
+        /// write to a file only.
+        /// </summary>
+        protected override void OnStop()
+        {
+            try
+            {
+                // If _serviceHost is null, this throws right away, and the catch below skips
+                // closing the other workers.
+                _serviceHost.Close();
+
+                if (_erxNotification != null) _erxNotification.Close();
+
+                if (_jobThread != null) _jobThread.Close();
+
+                if (_argusSMDStatusTracking != null)
+                    _argusSMDStatusTracking.Close();
+
+                // Polls up to 600 times at 200 ms, which waits at most about 120 seconds for
+                // everything to report closed.
+                for (int i = 0; i < 600; i++)
+                {
+                    // This dereferences every worker without a null check. A worker that was never
+                    // started throws here, and the exception is only logged.
+                    if (_serviceHost.State == CommunicationState.Closed &&
+                        _erxNotification.IsClosed&& _jobThread.IsClosed && _argusSMDStatusTracking.IsClosed)
+                    {
+                        break;
+                    }
+                    Thread.Sleep(200);
+                }
+
+
+            }
+            catch (Exception e)
+            {
+                ZedLog.Log(LogCategory.Error, "Error: Stopping RenleRio - Message " + e.Message);
+            }
+
+            // Logging stops last, so that messages written during shutdown are still recorded.
+            ZedLog.ForceLog("Stopped RenleRio");
+            ZedLog.StopLogging();
+        }
+
+        /// <summary>
+        /// Allows the service to be run from a console app or debugged
+        /// </summary>
+        public void RunConsole(string[] args)
+        {
+            OnStart(args);
+            Console.WriteLine(Assembly.GetExecutingAssembly().FullName);
+            Console.WriteLine("running ... press <ENTER> to stop");
+            Console.ReadLine();
+            OnStop();
+        }
+
+       
+
+        protected override void Dispose(Boolean disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.ServiceName = "ClinicalService";
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace RenleRio.Messaging.HL7
+{
+    public enum Sex
+    {
+        Male,
+        Female,
+        Unknown,
+        
+    }
+}

@@ -1,0 +1,9 @@
+namespace RenleRio.WebService.DB
+{
+    public enum DiagnosticType
+    {
+        Unknown,
+        Pathology,
+        Imaging
+    }
+}

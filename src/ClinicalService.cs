@@ -69,6 +69,27 @@ namespace RenleRio
         }
 
         /// <summary>
+        /// Hosts the web service at the listen URL from officeapp_srv.ini and starts the workers.
+        /// </summary>
+        protected override void OnStart(string[] args)
+        {
+            _iniLocation = Config.OfficeAppServerIniLocation;
+            string url = IniFileUtils.GetIniSetting(_iniLocation, "Web Service", "ListenUrl", "http://localhost:8733/RenmeraClinical/ClinicalWebService");
+            // CDA documents and packages travel in the messages, so the size limits are raised.
+            BasicHttpBinding binding = new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue, MaxBufferSize = int.MaxValue, ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max };
+            _serviceHost = new ServiceHost(typeof(WebService.ClinicalWebService), new Uri(url));
+            _serviceHost.AddServiceEndpoint(typeof(WebService.IClinicalWebService), binding, "");
+            _serviceHost.Open();
+
+            _jobThread = new JobThread();
+            _erxNotification = new ErxNotification();
+            _argusSMDStatusTracking = new ArgusSMDStatusTracking(DaysSinceCurrent);
+            _messagingCapabilitiesThread = new Thread(ThreadMessagingCapabilities) { IsBackground = true };
+            _messagingCapabilitiesThread.Start();
+            ZedLog.ForceLog("Started RenleRio at " + url);
+        }
+
+        /// <summary>
         /// Event handler for when service is stopping. Close database and set Log to
         /// write to a file only.
         /// </summary>

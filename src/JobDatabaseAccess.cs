@@ -949,7 +949,7 @@ namespace RenleRio
         /// again. Otherwise it ends as 2 on success or 3 on failure. Because SqlWhere picks up only
         /// 0 and 5, a job in 2 or 3 is never claimed again.
         /// </summary>
-        public void SetJobCompleted(int jobId, bool isSuccess, bool toRetry)
+        public void SetJobCompleted(int jobId, bool isSuccess, bool toRetry = false)
         {
             ZedLog.Log("SetJobCompleted job=" + jobId.ToString(CultureInfo.InvariantCulture) +
                        " succeeded=" + isSuccess.ToString(CultureInfo.InvariantCulture) +

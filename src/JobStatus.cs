@@ -9,6 +9,7 @@ namespace RenleRio
 		Processing,
 		Complete,
 		Error,
-		Cancelled
+		Cancelled,
+		InProgress = Processing
 	}
 }

@@ -82,7 +82,7 @@ namespace RenleRio
             {
                 try
                 {
-                    db.SetJobStatus(job.JobId, JobStatus.InProgress);
+                    db.SetJobStatus(job.JobId, (int)JobStatus.InProgress);
                     db.DecrementRetriesLeft(job.JobId);
                     // Keeps the in-memory count in step with the database so the retry check below
                     // sees the decremented value.

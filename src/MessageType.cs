@@ -9,6 +9,7 @@ namespace RenleRio
 		Letter = 1,
 		CDASharedHealthSummary = 2,
 		CDAeReferral = 3,
-		CDAEventSummary = 4
+		CDAEventSummary = 4,
+		ERefferal = Referral
 	}
 }

@@ -69,6 +69,11 @@ namespace RenleRio.DB
 
       #region Constructor
 
+      public DatabaseAccess(int port)
+          : this(DatabaseSessionHandler.GetSessions().Find(s => s.ServerPort == port) ?? throw new ApplicationException("Database Server Port " + port + " not found"))
+      {
+      }
+
       public DatabaseAccess(DatabaseSession session)
         {
             if (session == null)

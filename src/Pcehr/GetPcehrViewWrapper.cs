@@ -9,7 +9,6 @@ using System.Xml.XPath;
 using System.Xml.Xsl;
 using RenleRio.Pcehr.Common;
 using RenleRio.WebService;
-using RenleRio.WebService.DataObject;
 using Renmera.Common;
 using SNA = Nehta.VendorLibrary.Common;
 using CDA = Nehta.VendorLibrary.CDAPackage;

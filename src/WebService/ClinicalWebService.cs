@@ -169,7 +169,7 @@ namespace RenleRio.WebService
         /// <param name="documentEntyty"></param>
         /// <param name="recipientCategory"></param>
         /// <returns></returns>
-        public string DuplicateJobForDocument(int port, int patientId, int documentId, DB.DocumentEntity documentEntyty, DB.RecipientCategory recipientCategory)
+        public string DuplicateJobForDocument(int port, int patientId, int documentId, RenleRio.DB.DocumentEntity documentEntyty, RenleRio.DB.RecipientCategory recipientCategory)
         {
             SessionContext.SetDatabaseSessionAndServerPort(port);
 
@@ -189,9 +189,9 @@ namespace RenleRio.WebService
         /// <param name="pcehrRepositoryId"></param>
         /// <param name="documentEntyty"></param>
         /// <returns></returns>      
-        public bool doesDocumentExist(int port, int patientId, string pcehrDocumentId, string pcehrRepositoryId, DB.DocumentEntity documentEntyty)
+        public bool doesDocumentExist(int port, int patientId, string pcehrDocumentId, string pcehrRepositoryId, RenleRio.DB.DocumentEntity documentEntyty)
         {
-            return DB.PatientDocumentRepository.getDocumentId(port, patientId, pcehrDocumentId, pcehrRepositoryId, documentEntyty) > 0 ? true : false;
+            return RenleRio.DB.PatientDocumentRepository.getDocumentId(port, patientId, pcehrDocumentId, pcehrRepositoryId, documentEntyty) > 0 ? true : false;
         }
 
         public string ParameterTestArray(int[] ints)
@@ -356,7 +356,7 @@ namespace RenleRio.WebService
         {
             try
             {
-                using (DB.DatabaseAccess databaseAccess = new DB.DatabaseAccess(serverPort))
+                using (RenleRio.DB.DatabaseAccess databaseAccess = new RenleRio.DB.DatabaseAccess(serverPort))
                 {
                     if (useClinical)
                         return databaseAccess.GetStringFromClinical(field, sql);
@@ -455,7 +455,7 @@ namespace RenleRio.WebService
             {
                 SessionContext.SetDatabaseSessionAndServerPort(serverPort);
 
-                var connDetails = DB.SiteOptionsRepository.GetArgusConnectionDetail();
+                var connDetails = RenleRio.DB.SiteOptionsRepository.GetArgusConnectionDetail();
 
                 using (ArgusWrapper argusWrapper = new ArgusWrapper(connDetails))
                 {                    
@@ -480,7 +480,7 @@ namespace RenleRio.WebService
             {
                 SessionContext.SetDatabaseSessionAndServerPort(serverPort);
 
-                var connDetails = DB.SiteOptionsRepository.GetArgusConnectionDetail();
+                var connDetails = RenleRio.DB.SiteOptionsRepository.GetArgusConnectionDetail();
 
                 using (ArgusWrapper argusWrapper = new ArgusWrapper(connDetails))
                 {
@@ -521,7 +521,7 @@ namespace RenleRio.WebService
             {
                 SessionContext.SetDatabaseSessionAndServerPort(serverPort);
 
-                var connDetails = DB.SiteOptionsRepository.GetArgusConnectionDetail();
+                var connDetails = RenleRio.DB.SiteOptionsRepository.GetArgusConnectionDetail();
                 
                 using (ArgusWrapper argusWrapper = new ArgusWrapper(connDetails))
                 {
@@ -564,7 +564,7 @@ namespace RenleRio.WebService
             try
             {
                 // first we need to check the argus database
-                var argusConnectionDetails = DB.SiteOptionsRepository.GetArgusConnectionDetail();
+                var argusConnectionDetails = RenleRio.DB.SiteOptionsRepository.GetArgusConnectionDetail();
 
                 if (argusConnectionDetails != null)
                 {
@@ -576,7 +576,7 @@ namespace RenleRio.WebService
 
                 // now query renmera
                 if (!hpioSupportsServiceCategory)
-                    hpioSupportsServiceCategory = DB.SiteOptionsRepository.HealthlinkSMDSupport();
+                    hpioSupportsServiceCategory = RenleRio.DB.SiteOptionsRepository.HealthlinkSMDSupport();
             }
             catch (Renmera.Common.RenmeraException ex)
             {
@@ -837,7 +837,7 @@ namespace RenleRio.WebService
             return response;
         }
 
-        public RemoveDocumentResponseExt RemoveDocument(int port, PcehrVO pcehrVO, string documentId, int removeDocumentReasonId, DB.DocumentEntity documentEntyty)
+        public RemoveDocumentResponseExt RemoveDocument(int port, PcehrVO pcehrVO, string documentId, int removeDocumentReasonId, RenleRio.DB.DocumentEntity documentEntyty)
         {
             // set the session to use the desired server instance as indicated by the caller
             SessionContext.SetDatabaseSessionAndServerPort(port);
@@ -851,7 +851,7 @@ namespace RenleRio.WebService
                 Nehta.VendorLibrary.PCEHR.RemoveDocument.removeDocumentResponse removeDocumentResponse = hideDoc.RemoveDocument(port, pcehrVO, documentId, removeDocumentReasonId);
                 if (removeDocumentResponse.responseStatus != null && !string.IsNullOrEmpty(removeDocumentResponse.responseStatus.code) && removeDocumentResponse.responseStatus.code.Equals("PCEHR_SUCCESS", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    DB.PatientDocumentRepository.SetDocumentStatusByPcehrId(documentId, DB.PcehrUploadStatus.pesDeleted, documentEntyty);    // Set the new status to pesDeleted
+                    RenleRio.DB.PatientDocumentRepository.SetDocumentStatusByPcehrId(documentId, RenleRio.DB.PcehrUploadStatus.pesDeleted, documentEntyty);    // Set the new status to pesDeleted
                 }
 
                 response.response = removeDocumentResponse.responseStatus;

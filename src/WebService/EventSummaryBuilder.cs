@@ -14,7 +14,6 @@ using Nehta.VendorLibrary.CDA.SCSModel;
 using Nehta.VendorLibrary.Common;
 using Renmera.Common;
 using RenleRio.Common;
-using RenleRio.Representation;
 using RenleRio.WebService.DB;
 using Convert = System.Convert;
 

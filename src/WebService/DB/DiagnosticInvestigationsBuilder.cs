@@ -14,7 +14,6 @@ using Nehta.VendorLibrary.CDA.SCSModel.Common;
 using Nehta.VendorLibrary.CDA.SCSModel.Common.Entities;
 using Nehta.VendorLibrary.CDA.SCSModel.Common.ValidationErrors;
 using RenleRio.Messaging.HL7;
-using RenleRio.Utils;
 using ClinicalDocument = Nehta.VendorLibrary.CDA.SCSModel.ClinicalDocument;
 using HealthcareFacility = Nehta.VendorLibrary.CDA.SCSModel.HealthcareFacility;
 using OrganisationIdentity = Nehta.VendorLibrary.CDA.SCSModel.Common.Identities.OrganisationIdentity;

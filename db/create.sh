@@ -11,6 +11,7 @@ SYSDBA=(-user SYSDBA -password "$ISC_PASSWORD")
 run() { isql-fb -q -b -ch UTF8 "$@"; }
 
 # The login, and its right to create databases (user statements need a connection, hence the scratch database).
+[ ! -e $DATA/renlerio_setup.fdb ] || echo 'DROP DATABASE;' | run "${SYSDBA[@]}" localhost:$DATA/renlerio_setup.fdb
 run "${SYSDBA[@]}" <<EOF
 CREATE DATABASE 'localhost:$DATA/renlerio_setup.fdb';
 CREATE OR ALTER USER RENLERIO PASSWORD 'renlerio';

@@ -261,7 +261,7 @@ namespace RenleRio.WebService
 
             if (arrayList.Count > 0)
             {
-                return arrayList.SerializeToXml().Value;
+                return arrayList.SerializeToXml().OuterXml;
             }
             else
             {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.ServiceModel;
-using CDA.Generator.Common.Enumerations;
 using Nehta.VendorLibrary.PCEHR;
 using RenleRio.DB;
 using RenleRio.Pcehr.Common;

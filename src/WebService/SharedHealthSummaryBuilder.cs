@@ -30,6 +30,20 @@ namespace RenleRio.WebService
 		/// Returns the generated XML, or an empty string with errorMessage set; callers must check
 		/// errorMessage rather than rely on an exception.
 		/// </summary>
+		/// <summary>
+		/// Reads a Shared Health Summary dump file as the PCEHR returns it (a CDA package, or the CDA
+		/// document itself) and returns the CDA document's XML.
+		/// </summary>
+		public string ImportShsDumpFile(string filename)
+		{
+			byte[] data = System.IO.File.ReadAllBytes(filename);
+			if (Compression.IsZip(data))
+				foreach (CompressionFileDetail zf in Compression.UnzipFile(data))
+					if (zf.Filename.ToUpper().EndsWith("CDA_ROOT.XML"))
+						data = zf.FileData;
+			return System.Text.Encoding.UTF8.GetString(data);
+		}
+
 		public string BuildCdaSharedHealthSummary(CommonCdaParams commonParam, SharedHealthSummaryParams shsParam, out string errorMessage)
 		{
 			// Null parameters return early with a message instead of throwing, so the caller

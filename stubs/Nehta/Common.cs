@@ -12,7 +12,10 @@ namespace Nehta.VendorLibrary.Common
 {
     public static class X509CertificateUtil
     {
-        /// <summary>The first matching certificate of the store, or null when none matches.</summary>
+        /// <summary>
+        /// The first matching certificate of the store, or null when none matches. validOnly keeps only certificates within their
+        /// validity period (Mono cannot build a trusted chain for test certificates; the callers check the certificate again).
+        /// </summary>
         public static X509Certificate2 GetCertificate(string findValue, X509FindType findType, StoreName storeName, StoreLocation storeLocation, bool validOnly)
         {
             if (string.IsNullOrEmpty(findValue)) return null;
@@ -20,8 +23,9 @@ namespace Nehta.VendorLibrary.Common
             try
             {
                 store.Open(OpenFlags.ReadOnly);
-                var found = store.Certificates.Find(findType, findValue, validOnly);
-                return found.Count > 0 ? found[0] : null;
+                var now = DateTime.Now;
+                return store.Certificates.Find(findType, findValue, false).Cast<X509Certificate2>()
+                    .FirstOrDefault(c => !validOnly || (c.NotBefore <= now && now <= c.NotAfter));
             }
             finally { store.Close(); }
         }

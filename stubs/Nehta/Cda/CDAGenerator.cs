@@ -354,7 +354,7 @@ namespace Nehta.VendorLibrary.CDA.Generator
 
         private static string Show(ISO8601DateTime t)
         {
-            string[] formats = { "yyyy", "MM/yyyy", "dd/MM/yyyy", "dd/MM/yyyy HH:mm", "dd/MM/yyyy HH:mm:ss" };
+            string[] formats = { "yyyy", "MM/yyyy", "dd/MM/yyyy", "dd/MM/yyyy HH:mm:ss" };
             return t.DateTime.ToString(formats[(int)t.PrecisionIndicator], CultureInfo.InvariantCulture);
         }
 
@@ -391,7 +391,7 @@ namespace Nehta.VendorLibrary.CDA.Generator
             {
                 var e = Doc.CreateElement(name, Ns);
                 for (int i = 0; i + 1 < attributes.Length; i += 2)
-                    if (attributes[i + 1] != null) e.SetAttribute(attributes[i], attributes[i + 1]);
+                    if (attributes[i + 1] != null) e.SetAttribute(attributes[i], Clean(attributes[i + 1]));
                 parent.AppendChild(e);
                 return e;
             }
@@ -399,8 +399,14 @@ namespace Nehta.VendorLibrary.CDA.Generator
             public XmlElement Text(XmlNode parent, string name, string text)
             {
                 var e = El(parent, name);
-                e.InnerText = text ?? "";
+                e.InnerText = Clean(text ?? "");
                 return e;
+            }
+
+            /// <summary>Drops the control characters XML cannot hold (database text may carry them).</summary>
+            private static string Clean(string text)
+            {
+                return Regex.Replace(text, "[\\x00-\\x08\\x0B\\x0C\\x0E-\\x1F]", "");
             }
 
             public void Id(XmlNode parent, Identifier id)
@@ -507,7 +513,7 @@ namespace Nehta.VendorLibrary.CDA.Generator
                 foreach (var item in items)
                 {
                     var li = El(list, "item");
-                    if (item.Text != null) li.AppendChild(Doc.CreateTextNode(item.Text));
+                    if (item.Text != null) li.AppendChild(Doc.CreateTextNode(Clean(item.Text)));
                     if (item.Narrative != null) Narrative(li, item.Narrative);
                     if (!string.IsNullOrEmpty(item.Link))
                     {

@@ -16,7 +16,7 @@ namespace Nehta.VendorLibrary.CDA.Common
     public class ISO8601DateTime
     {
         /// <summary>Both spellings of Day and Month are used by the callers.</summary>
-        public enum Precision { Year, Month, month = Month, Day, day = Day, Minute, Second }
+        public enum Precision { Year, Month, month = Month, Day, day = Day, Second }
 
         public ISO8601DateTime(DateTime value, Precision precision) { DateTime = value; PrecisionIndicator = precision; }
         public ISO8601DateTime(DateTime value, Precision precision, TimeSpan utcOffset) : this(value, precision) { UtcOffset = utcOffset; }
@@ -25,12 +25,12 @@ namespace Nehta.VendorLibrary.CDA.Common
         public Precision PrecisionIndicator { get; }
         public TimeSpan? UtcOffset { get; }
 
-        /// <summary>e.g. 2024, 202403, 20240315, 202403151030+1000, 20240315103000+1000.</summary>
+        /// <summary>e.g. 2024, 202403, 20240315, 20240315103000+1000.</summary>
         public override string ToString()
         {
-            string[] formats = { "yyyy", "yyyyMM", "yyyyMMdd", "yyyyMMddHHmm", "yyyyMMddHHmmss" };
+            string[] formats = { "yyyy", "yyyyMM", "yyyyMMdd", "yyyyMMddHHmmss" };
             string text = DateTime.ToString(formats[(int)PrecisionIndicator], CultureInfo.InvariantCulture);
-            if (UtcOffset.HasValue && PrecisionIndicator >= Precision.Minute)
+            if (UtcOffset.HasValue && PrecisionIndicator == Precision.Second)
             {
                 TimeSpan o = UtcOffset.Value;
                 text += (o < TimeSpan.Zero ? "-" : "+") + o.Duration().ToString("hhmm", CultureInfo.InvariantCulture);
@@ -61,7 +61,7 @@ namespace Nehta.VendorLibrary.CDA.Common
 
         public static Identifier CreateHealthIdentifier(HealthIdentifierType type, string value)
         {
-            return new Identifier { Root = HealthIdentifierRoot + value, AssigningAuthorityName = type == HealthIdentifierType.HPII ? "HPI-I" : type == HealthIdentifierType.HPIO ? "HPI-O" : "IHI" };
+            return new Identifier { Root = HealthIdentifierRoot + value, AssigningAuthorityName = type == HealthIdentifierType.HPIO ? "HPI-O" : "HPI-I" };
         }
 
         public static Identifier CreateMedicareNumber(MedicareNumberType type, string number)

@@ -1,0 +1,91 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.ServiceModel;
+using RenleRio.DB;
+using RenleRio.WebService;
+using Renmera.Common;
+using Xunit;
+
+namespace RenleRio.Tests
+{
+    /// <summary>
+    /// Starts the service as the program does (OnStart: the web service host and the workers) in
+    /// this process, and stops it through OnStop once the collection is done.
+    /// </summary>
+    public sealed class ServiceFixture : IDisposable
+    {
+        private sealed class Service : ClinicalService
+        {
+            public void Start() { OnStart(new string[0]); }
+            public void Stop() { OnStop(); }
+        }
+
+        private readonly Service _service = new Service();
+        private readonly ChannelFactory<IClinicalWebService> _factory;
+
+        public ServiceFixture()
+        {
+            _service.Start();
+            Port = DatabaseSessionHandler.GetSessions()[0].ServerPort;
+            _factory = Factory(IniFileUtils.GetIniSetting(Utils.GetOfficeAppServerIni(), "Web Service", "ListenUrl", ""));
+            Client = _factory.CreateChannel();
+        }
+
+        public IClinicalWebService Client { get; private set; }
+
+        /// <summary>The ServerPort of the practice the ini names first.</summary>
+        public int Port { get; private set; }
+
+        public static ChannelFactory<IClinicalWebService> Factory(string url)
+        {
+            return new ChannelFactory<IClinicalWebService>(new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, url);
+        }
+
+        public int Clinical(string sql)
+        {
+            using (var db = new DatabaseAccess(Port)) return db.ClinicalExecSql(sql);
+        }
+
+        public string ClinicalValue(string sql)
+        {
+            using (var db = new DatabaseAccess(Port)) return db.GetStringFromClinical("V", sql);
+        }
+
+        /// <summary>A patient id no earlier test run has used, so each test makes its own rows.</summary>
+        public static int NewId()
+        {
+            return (int)(DateTime.UtcNow.Ticks / 10000 % 1000000000) + new Random().Next(1000);
+        }
+
+        /// <summary>Runs the program itself, as a person would from the command line.</summary>
+        public static Process Mono(string exe, string args, string scFile = null)
+        {
+            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + args)
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true
+            };
+            psi.EnvironmentVariables["PATH"] = Path.Combine(RepoRoot(), "stubs") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
+            if (scFile != null) psi.EnvironmentVariables["SC_SERVICES_FILE"] = scFile;
+            return Process.Start(psi);
+        }
+
+        public static string RepoRoot()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "stubs", "sc"))) dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            return dir;
+        }
+
+        public void Dispose()
+        {
+            _factory.Abort();
+            _service.Stop();
+        }
+    }
+
+    [CollectionDefinition("Service")]
+    public class ServiceCollection : ICollectionFixture<ServiceFixture>
+    {
+    }
+}

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.ServiceModel;
+using System.Threading;
 using RenleRio.DB;
 using RenleRio.WebService;
 using Renmera.Common;
@@ -26,7 +27,7 @@ namespace RenleRio.Tests
 
         public ServiceFixture()
         {
-            _service.Start();
+            OnOwnThread(_service.Start);
             Port = DatabaseSessionHandler.GetSessions()[0].ServerPort;
             _factory = Factory(IniFileUtils.GetIniSetting(Utils.GetOfficeAppServerIni(), "Web Service", "ListenUrl", ""));
             Client = _factory.CreateChannel();
@@ -80,7 +81,18 @@ namespace RenleRio.Tests
         public void Dispose()
         {
             _factory.Abort();
-            _service.Stop();
+            OnOwnThread(_service.Stop);
+        }
+
+        /// <summary>
+        /// Mono's ServiceHost.Open and Close leave an ambient transaction on the calling thread, so
+        /// they run on a thread of their own, as the service control manager's is in the program.
+        /// </summary>
+        private static void OnOwnThread(ThreadStart action)
+        {
+            var thread = new Thread(action);
+            thread.Start();
+            thread.Join();
         }
     }
 

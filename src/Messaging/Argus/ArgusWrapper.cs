@@ -216,7 +216,7 @@ namespace RenleRio.Messaging.Argus
 
             var services = DeserializeArgusAddressXml(result);
             // Returns only the first service in the reply, or null when the reply holds none.
-            return services.Services.Length > 0 ? services.Services[0] : null;
+            return services.Services != null && services.Services.Length > 0 ? services.Services[0] : null;
 
         }
 
@@ -323,7 +323,7 @@ namespace RenleRio.Messaging.Argus
                 throw new ArgusAddressNotFoundException("Address not found." );
 
             var services = DeserializeArgusAddressXml(result);
-            return services.Services;
+            return services.Services ?? new ArgusService[0];
         }
 
         public enum EidSearchType
@@ -386,9 +386,9 @@ namespace RenleRio.Messaging.Argus
                     // returned.
                     return recipientHpiO;
                 }
-                // This is equivalent to Substring(0, IndexOf("^ISO")). It throws if "^ISO" appears
-                // only before the last dot.
-                return hpio.Substring(0, hpio.Length - (hpio.Length - hpio.IndexOf("^ISO")));
+                // The identifier ends at the first component separator. This throws if "^ISO"
+                // appears only before the last dot.
+                return hpio.Substring(0, hpio.IndexOf('^'));
             }
             else
             {
@@ -684,9 +684,8 @@ namespace RenleRio.Messaging.Argus
                     {
                         //Got a message            
                         messageStatusResult = new ArgusSMDMessageStatus();
-                        // Every status gets the whole id string that was sent. With several
-                        // pipe-joined ids, each entry carries the joined string, not its own id.
-                        messageStatusResult.MessageId = messageId;
+                        // Each status carries its own message id; a reply without one gets the id string that was sent.
+                        messageStatusResult.MessageId = (string)messageStatus.Element("message_messageid") ?? messageId;
 
                         //Get status code:
                         string statusFieldVal = parseArgusStatusFromXML(messageStatus.ToString());

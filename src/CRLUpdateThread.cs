@@ -88,7 +88,9 @@ namespace RenleRio
             WebClient client = new WebClient();
             client.Headers.Add("user-agent", "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; .NET CLR 1.0.3705;)");
             
-            Stream data = client.OpenRead("http://nehtademo.managed.entrust.com/CRLs/NEHTADEMOSub.crl");
+            // officeapp_srv.ini [CRL Update] DownloadUrl (a file: URI or path works too); the NEHTA demo CA's list by default.
+            Stream data = client.OpenRead(IniFileUtils.GetIniSetting(Utils.GetOfficeAppServerIni(), "CRL Update", "DownloadUrl",
+                "http://nehtademo.managed.entrust.com/CRLs/NEHTADEMOSub.crl"));
             try
             {
                 StreamReader reader = new StreamReader(data);                

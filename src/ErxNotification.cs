@@ -49,10 +49,28 @@ namespace RenleRio
         }
 
         /// <summary>
-        /// Empty body, so this worker does no polling of its own when the base calls EventWork.
+        /// For each practice database with eRx on (site options USE_ERX, ERX_SERVER, ERX_PORT),
+        /// polls the notifications of every active doctor with an eRx entity id.
         /// </summary>
         protected override void EventWork()
         {
+            foreach (DatabaseSession session in DatabaseSessionHandler.GetSessions())
+            {
+                if (!CanProcess) break;
+                // The repositories read the ambient session, so it is set before them.
+                RenleRio.Common.SessionContext.DatabaseSession = session;
+                try
+                {
+                    string erxServer, erxPort;
+                    if (SiteOptionsRepository.ErxConnectionDetails(out erxServer, out erxPort))
+                        ProcessDoctors(erxServer, erxPort);
+                }
+                catch (Exception ex)
+                {
+                    // One failing database is logged and skipped so the others still run.
+                    ZedLog.LogError(ex, "ErxNotification clinical \"" + session.ClinicalDBName + "\"");
+                }
+            }
         }
 
         private void ProcessDoctors(string erxServer, string erxPort)

@@ -284,7 +284,7 @@ namespace RenleRio
                                     "LEFT JOIN CRS_DOCUMENT_TYPE DOC ON " +
                                     "(CRS_PATIENT_DOCUMENT.DOCUMENT_TYPE = DOC.DOCUMENT_TYPE) " +
                                     "LEFT JOIN CRS_DOCUMENT_TYPE RF ON " +
-                                                "('R' = DOC.DOCUMENT_TYPE) " +
+                                                "('R' = RF.DOCUMENT_TYPE) " +
                                     "WHERE OUTBOX_CONTENT_ID=@OutboxContentId";
 
             using (DbCommand cmd = _db.getClinicalCommand(cmdText))

@@ -53,10 +53,15 @@ namespace RenleRio.Tests
             using (var db = new DatabaseAccess(Port)) return db.GetStringFromClinical("V", sql);
         }
 
-        /// <summary>A patient id no earlier test run has used, so each test makes its own rows.</summary>
+        private static int _lastId = (int)(DateTime.UtcNow.Ticks / 10000 % 100000000) * 10;
+
+        /// <summary>
+        /// An id no earlier test run and no other test has used, so each test makes its own rows;
+        /// the next nine ids are the caller's too.
+        /// </summary>
         public static int NewId()
         {
-            return (int)(DateTime.UtcNow.Ticks / 10000 % 1000000000) + new Random().Next(1000);
+            return Interlocked.Add(ref _lastId, 10);
         }
 
         /// <summary>Runs the program itself, as a person would from the command line.</summary>

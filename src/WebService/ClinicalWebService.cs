@@ -581,6 +581,8 @@ namespace RenleRio.WebService
             catch (Renmera.Common.RenmeraException ex)
             {
                 Renmera.Common.ZedLog.ForceLog(ex.Message);
+                // Argus inactive, or without the HPI-O or the category, throws instead of answering: Healthlink SMD still decides.
+                hpioSupportsServiceCategory = RenleRio.DB.SiteOptionsRepository.HealthlinkSMDSupport();
             }
             catch (Exception ex)
             {
@@ -832,6 +834,7 @@ namespace RenleRio.WebService
             catch (Exception ex)
             {
                 Renmera.Common.ZedLog.Log("Exception in GetDocumentHistory: " + ex.Message + ", " + ex);
+                response.errorMessage = ex.Message;
             }
 
             return response;
@@ -914,6 +917,7 @@ namespace RenleRio.WebService
             catch (Exception ex)
             {
                 Renmera.Common.ZedLog.Log("Exception in GetPcehrView: " + ex.Message + ", " + ex);
+                pcehrViewResponse.errorMessage = ex.Message;
             }
             return pcehrViewResponse;
         }

@@ -39,9 +39,8 @@ namespace RenleRio.WebService
             binding.ReaderQuotas.MaxBytesPerRead = (int)Convert.ToInt16("4096", CultureInfo.InvariantCulture);
             binding.ReaderQuotas.MaxNameTableCharCount = (int)Convert.ToInt16("32183", CultureInfo.InvariantCulture);
             binding.OpenTimeout = new TimeSpan(0, 0, 15);
-            // TimeSpan takes hours, minutes, seconds, so this yields (seconds % 60) minutes and
-            // (seconds / 60) seconds: 15 gives 15 minutes, 120 gives 2 seconds.
-            binding.ReceiveTimeout = new TimeSpan(0, receiveTimeoutSeconds % 60, receiveTimeoutSeconds / 60);
+            // TimeSpan takes hours, minutes, seconds: 15 gives 15 seconds, 120 gives 2 minutes.
+            binding.ReceiveTimeout = new TimeSpan(0, receiveTimeoutSeconds / 60, receiveTimeoutSeconds % 60);
 
             // Plain HTTP endpoint built by string concatenation; server and port are not
             // validated, so a blank value yields a malformed URI and a UriFormatException.

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.Linq;
 using RenleRio.ArgusWebService;
@@ -64,6 +65,7 @@ namespace ArgusStub
         readonly Dictionary<int, string> _errors = new Dictionary<int, string>();
         readonly List<XElement> _book = new List<XElement>();
         readonly List<Message> _messages = new List<Message>();
+        readonly string _run = DateTime.UtcNow.Ticks.ToString("x"); // message ids stay unique across runs, as databases keep them
         int _nextId = 1;
 
         public void AddUser(string name, string password, string addressBookId)
@@ -83,8 +85,8 @@ namespace ArgusStub
         static string V(XElement e, string name) => (string)e?.Element(name);
         XElement Find(string id) => id == null ? null : _book.FirstOrDefault(s => string.Equals(V(s, "service_foreign_key"), id, StringComparison.OrdinalIgnoreCase));
         static IEnumerable<XElement> Interactions(XElement svc) => svc == null ? Enumerable.Empty<XElement>() : svc.Descendants("interaction");
-        static bool Accepts(XElement svc, string category) => string.IsNullOrEmpty(category) ||
-            Interactions(svc).Any(i => string.Equals(V(i, "interaction_service_category"), category, StringComparison.OrdinalIgnoreCase));
+        static bool Accepts(XElement svc, string category) => string.IsNullOrEmpty(category) || // "%" stands for any text, e.g. "GP %"
+            Interactions(svc).Any(i => Regex.IsMatch(V(i, "interaction_service_category") ?? "", "^" + Regex.Escape(category).Replace("%", ".*") + "$", RegexOptions.IgnoreCase));
 
         string Error(int code, string description)
         {
@@ -152,7 +154,7 @@ namespace ArgusStub
 
         string Queue(string user, string recipientId, string senderId, string category, byte[] payload)
         {
-            var m = new Message { Id = (_nextId++).ToString(), TrackingId = Guid.NewGuid().ToString(), User = user, RecipientId = recipientId, SenderId = senderId, Category = category, Payload = payload };
+            var m = new Message { Id = _run + "-" + _nextId++, TrackingId = Guid.NewGuid().ToString(), User = user, RecipientId = recipientId, SenderId = senderId, Category = category, Payload = payload };
             _messages.Add(m);
             return new XElement("message", new XElement("messageid", m.Id), new XElement("trackingid", m.TrackingId)).ToString(SaveOptions.DisableFormatting);
         }

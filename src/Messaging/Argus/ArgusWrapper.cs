@@ -589,8 +589,8 @@ namespace RenleRio.Messaging.Argus
                         foreach (ArgusInteraction interaction in id.Interactions)
                         {
                             //Check interaction.ServiceCategory, if it matches then set addressBookID=organisation.ServiceForeignKey
-                            //We want the first one that matches.
-                            if (addressId == null && interaction.ServiceCategory.IndexOf(serviceCategory, StringComparison.CurrentCultureIgnoreCase) >= 0)
+                            //We want the first one that matches; a "%" in serviceCategory stands for any text (e.g. "GP %").
+                            if (addressId == null && Regex.IsMatch(interaction.ServiceCategory, Regex.Escape(serviceCategory).Replace("%", ".*"), RegexOptions.IgnoreCase))
                             {
                                 addressId = organisation.ServiceForeignKey; 
                                 break;

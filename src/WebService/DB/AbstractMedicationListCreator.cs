@@ -105,12 +105,12 @@ namespace RenleRio.WebService.DB
                         }
                     }
                     // When the drug is linked to no encounter problem, fall back to the drug table
-                    // alone, with a null problem column, and only if the drug is flagged current.
+                    // alone, with a null PROBLEM_TEXT column (the creators read it by name), and only if the drug is flagged current.
                     if (isCurrentDrugQuery)
                     {
                         using (DbCommand aCommand = _db.getClinicalCommand(
 
-                             string.Format(@"SELECT P_DRUG.DRUG_ID,null, P_DRUG.SHORT_DESC, 
+                             string.Format(@"SELECT P_DRUG.DRUG_ID,null AS PROBLEM_TEXT, P_DRUG.SHORT_DESC, 
                                                P_DRUG.DOSAGE_FULL_TEXT,
                                                P_DRUG.DIRECTIONS_FULL_TEXT,
                                                P_DRUG.NOTES,

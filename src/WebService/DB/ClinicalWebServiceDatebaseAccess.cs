@@ -324,8 +324,8 @@ namespace RenleRio.WebService.DB
                         }
 
                         person.IndigenousStatus = GetAtsiStatus(reader);
-                        // The patient's EHEALTHID is attached as an Hpii-type identifier.
-                        person.Identifiers = CdaUtils.CreateHealthIdentifierList(HealthIdentifierType.Hpii, reader.GetString(reader.GetOrdinal("EHEALTHID")) ?? "");
+                        // The patient's EHEALTHID is attached as an IHI-type identifier.
+                        person.Identifiers = CdaUtils.CreateHealthIdentifierList(HealthIdentifierType.Ihi, reader.GetString(reader.GetOrdinal("EHEALTHID")) ?? "");
 
                         string homePostcode = reader.GetString(reader.GetOrdinal("HOME_POSTCODE")).Trim().Trim('\0');
                         string mailingPostcode = reader.GetString(reader.GetOrdinal("MAILING_POSTCODE")).Trim().Trim('\0');

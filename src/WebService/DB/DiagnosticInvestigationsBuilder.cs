@@ -119,7 +119,7 @@ namespace RenleRio.WebService.DB
                 (ImagingExaminationResults != null && ImagingExaminationResults.Count() != 0) ||
                 (ImagingExaminationResults != null && ImagingExaminationResults.Count() != 0) ||
                 (OtherExaminationResults != null && OtherExaminationResults.Count() != 0) ||
-                DiagnosticParams.GetRequestedServiceIds().Length>0)
+                (DiagnosticParams.GetRequestedServiceIds() ?? "").Length>0)
             {
                 switch (Model)
                 {
@@ -158,7 +158,7 @@ namespace RenleRio.WebService.DB
         {
             var typeDirectory = new List<DiagnosticInvestigationParams>();
          
-                for (int i = 0;i<diagnosticParams.Count();i++)
+                for (int i = 0;diagnosticParams != null && i<diagnosticParams.Count();i++) // a caller may omit the list
                 {
                     if (((DiagnosticType) Renmera.Common.Utils.NumToEnum<DiagnosticType>(diagnosticParams[i].DiagnosticType)).Equals(diagnosticType)) // If the enum of the DiagnosticType is THE SAME as the requested type
                     {

@@ -30,7 +30,7 @@ namespace RenleRio.WebService.DB
         /// </summary>
         private EsMedicationParams getMedicationParamsByDrugId(int drugId)
         {
-            foreach (EsMedicationParams em in medicationParams)
+            foreach (EsMedicationParams em in medicationParams ?? new List<EsMedicationParams>()) // null when the caller sends no list
             {
                 if (em.drugId == drugId)
                     return em;

@@ -349,7 +349,7 @@ namespace Nehta.VendorLibrary.CDA.Generator
         private static string Show(ICodableText c)
         {
             if (c == null) return "";
-            return c.DisplayName ?? c.OriginalText ?? c.Code ?? (c.NullFlavour.HasValue ? Words(c.NullFlavour.ToString()) : "");
+            return new[] { c.DisplayName, c.OriginalText, c.Code }.FirstOrDefault(s => !string.IsNullOrEmpty(s)) ?? (c.NullFlavour.HasValue ? Words(c.NullFlavour.ToString()) : "");
         }
 
         private static string Show(ISO8601DateTime t)

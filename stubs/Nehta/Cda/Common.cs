@@ -61,7 +61,7 @@ namespace Nehta.VendorLibrary.CDA.Common
 
         public static Identifier CreateHealthIdentifier(HealthIdentifierType type, string value)
         {
-            return new Identifier { Root = HealthIdentifierRoot + value, AssigningAuthorityName = type == HealthIdentifierType.HPIO ? "HPI-O" : "HPI-I" };
+            return new Identifier { Root = HealthIdentifierRoot + value, AssigningAuthorityName = type == HealthIdentifierType.HPIO ? "HPI-O" : type == HealthIdentifierType.IHI ? "IHI" : "HPI-I" };
         }
 
         public static Identifier CreateMedicareNumber(MedicareNumberType type, string number)

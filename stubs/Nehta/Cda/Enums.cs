@@ -20,7 +20,7 @@ namespace Nehta.VendorLibrary.CDA.Common.Enums
     public enum NCTISGlobalStatementValues { NotAsked, NoneKnown, NoneSupplied, NotApplicable }
     public enum AddressPurpose { H, B, Work = B, Home = H }
     public enum AustralianState { NSW, VIC, QLD, SA, WA, TAS, NT, ACT, Other }
-    public enum HealthIdentifierType { HPII, Hpii = HPII, HPIO }
+    public enum HealthIdentifierType { HPII, Hpii = HPII, HPIO, IHI, Ihi = IHI }
     public enum OrganisationNameUsage { NameOfOrganisation, OrganisationCommonName }
     public enum AddressAbsentIndicator { NI }
     public enum RecipientType { Primary, Secondary }

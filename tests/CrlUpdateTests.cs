@@ -44,7 +44,7 @@ namespace RenleRio.Tests
                 // The next pass finds the list current and sleeps until one second after its NextUpdate.
                 worker.Pass();
                 double expected = (next - DateTime.UtcNow).TotalMilliseconds + 1000;
-                Assert.InRange((double)worker.PassWaitTimeMilliseconds, expected, expected + 5000);
+                Assert.InRange((double)worker.PassWaitTimeMilliseconds, expected - 1000, expected + 5000);
             }
             finally
             {

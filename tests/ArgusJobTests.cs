@@ -32,7 +32,7 @@ namespace RenleRio.Tests
             File.WriteAllText(book, "<argus><user name='" + User + "' password='" + Password + "' addressbookid='AB-OWN'/><user name='" + Publisher +
                 "' password='" + Password + "' addressbookid='AB-PUB'/><services>" + Service("AB-OWN", OwnHpio) + Service("AB-PUB", PublisherHpio) +
                 Service("AB-REC", RecipientHpio, MessagingServiceCategory.Hl7MdmCdaEreferral, "GP General Practice") + "</services></argus>");
-            Root = "http://localhost:" + FreePort();
+            Root = "http://localhost:" + ServiceFixture.FreePort();
             Url = Root + "/ArgusWebServiceAPI/ArgusWebServiceAPI";
             _process = Start("mono", "\"" + Path.Combine(ServiceFixture.RepoRoot(), "stubs", "Argus", "bin", "Debug", "net48", "ArgusStub.exe") +
                 "\" " + Url + " --data " + book, null, "listening");
@@ -52,14 +52,6 @@ namespace RenleRio.Tests
                    "</serviceidentifier></serviceidentifiers></service>";
         }
 
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         /// <summary>Starts a server process, collects its output in <paramref name="output"/> and waits for the line that says it is ready.</summary>
         public static Process Start(string file, string args, StringBuilder output, string ready)
@@ -79,15 +71,6 @@ namespace RenleRio.Tests
                 }) { IsBackground = true }.Start();
             Assert.True(ready == null || started.WaitOne(60000), file + " " + args + " did not start");
             return p;
-        }
-
-        public static void WaitForPort(int port)
-        {
-            for (int i = 0; ; i++)
-            {
-                try { using (new TcpClient("localhost", port)) return; }
-                catch (SocketException) { if (i == 100) throw; Thread.Sleep(200); }
-            }
         }
 
         public void Dispose()
@@ -262,11 +245,11 @@ namespace RenleRio.Tests
         {
             int id = ServiceFixture.NewId();
             var smtp = new StringBuilder();
-            int smtpPort = ArgusStubFixture.FreePort();
+            int smtpPort = ServiceFixture.FreePort();
             var server = ArgusStubFixture.Start("python3", "-u -m smtpd -n -c DebuggingServer localhost:" + smtpPort, smtp, null);
             try
             {
-                ArgusStubFixture.WaitForPort(smtpPort);
+                ServiceFixture.WaitForPort(smtpPort);
                 _f.Clinical("UPDATE CRS_SITE_OPTIONS SET SA_PMC_SENDER_EMAIL = 'renlerio@localhost', SMTP_SERVER_NAME = 'localhost', SMTP_PORT_NUMBER = '" + smtpPort +
                             "', IMPORT_EMAIL_1 = 'staff" + id + "@localhost', IMPORT_EMAIL_1_SUCCESS = 'Y', USERNAME_EMAIL_1 = 'U" + id + "'" +
                             ", IMPORT_EMAIL_2 = '', IMPORT_EMAIL_3 = '', IMPORT_EMAIL_4 = '', IMPORT_EMAIL_5 = ''" +

@@ -168,10 +168,7 @@ namespace RenleRio.Tests
 
         public ErxStandIn()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
-            listener.Stop();
+            Port = ServiceFixture.FreePort().ToString();
             _process = ServiceFixture.Mono(Path.Combine(ServiceFixture.RepoRoot(), "stubs", "Erx", "bin", "Debug", "net48", "ErxStub.exe"), Port);
             Assert.StartsWith("eRx stand-in listening", _process.StandardOutput.ReadLine());
         }

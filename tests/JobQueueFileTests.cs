@@ -173,12 +173,7 @@ namespace RenleRio.Tests
         {
             string exe = Path.Combine(ServiceFixture.RepoRoot(), "stubs", "CrsAppServer", "bin", "Debug", "net48", "CrsAppServer.exe");
             _process = ServiceFixture.Mono(exe, port + " \"" + Utils.GetOfficeAppServerIni() + "\"");
-            for (int i = 0; i < 60; i++)
-            {
-                try { using (new TcpClient("localhost", port)) return; }
-                catch (SocketException) { Thread.Sleep(250); }
-            }
-            throw new TimeoutException("CRS application server stand-in did not start on port " + port);
+            ServiceFixture.WaitForPort(port);
         }
 
         public void Dispose()

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using RenleRio.DB;
@@ -74,6 +76,26 @@ namespace RenleRio.Tests
             psi.EnvironmentVariables["PATH"] = Path.Combine(RepoRoot(), "stubs") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
             if (scFile != null) psi.EnvironmentVariables["SC_SERVICES_FILE"] = scFile;
             return Process.Start(psi);
+        }
+
+        /// <summary>A localhost port no one listens on, for a stand-in server.</summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>Waits until a server answers on the port (about 20 s at most).</summary>
+        public static void WaitForPort(int port)
+        {
+            for (int i = 0; ; i++)
+            {
+                try { using (new TcpClient("localhost", port)) return; }
+                catch (SocketException) { if (i == 100) throw; Thread.Sleep(200); }
+            }
         }
 
         public static string RepoRoot()

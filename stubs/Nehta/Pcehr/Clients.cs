@@ -38,11 +38,17 @@ namespace Nehta.VendorLibrary.PCEHR
         private static string Xml(object o) { return o == null ? "" : o.SerializeToXml().DocumentElement.OuterXml; }
     }
 
-    public class DoesPCEHRExistClient
+    /// <summary>What every client shares: the local record store its endpoint names, and the messages of its last call.</summary>
+    public abstract class LocalStoreClient
     {
-        private readonly PcehrStore store;
+        internal readonly PcehrStore store;
         public SoapMessages SoapMessages { get; } = new SoapMessages();
-        public DoesPCEHRExistClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+        protected LocalStoreClient(Uri endpoint, X509Certificate2 signingCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+    }
+
+    public class DoesPCEHRExistClient : LocalStoreClient
+    {
+        public DoesPCEHRExistClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) : base(endpoint, signingCertificate) { }
 
         public PCEHRProfile.doesPCEHRExistResponse DoesPCEHRExist(CommonPcehrHeader header)
         {
@@ -50,11 +56,9 @@ namespace Nehta.VendorLibrary.PCEHR
         }
     }
 
-    public class GainPCEHRAccessClient
+    public class GainPCEHRAccessClient : LocalStoreClient
     {
-        private readonly PcehrStore store;
-        public SoapMessages SoapMessages { get; } = new SoapMessages();
-        public GainPCEHRAccessClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+        public GainPCEHRAccessClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) : base(endpoint, signingCertificate) { }
 
         public PCEHRProfile.responseStatusType GainPCEHRAccess(CommonPcehrHeader header, PCEHRProfile.gainPCEHRAccessPCEHRRecord record, out PCEHRProfile.gainPCEHRAccessResponseIndividual individual)
         {
@@ -63,11 +67,9 @@ namespace Nehta.VendorLibrary.PCEHR
         }
     }
 
-    public class GetDocumentListClient
+    public class GetDocumentListClient : LocalStoreClient
     {
-        private readonly PcehrStore store;
-        public SoapMessages SoapMessages { get; } = new SoapMessages();
-        public GetDocumentListClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+        public GetDocumentListClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) : base(endpoint, signingCertificate) { }
 
         public AdhocQueryResponse GetDocumentList(CommonPcehrHeader header, AdhocQueryRequest request)
         {
@@ -75,11 +77,9 @@ namespace Nehta.VendorLibrary.PCEHR
         }
     }
 
-    public class GetDocumentClient
+    public class GetDocumentClient : LocalStoreClient
     {
-        private readonly PcehrStore store;
-        public SoapMessages SoapMessages { get; } = new SoapMessages();
-        public GetDocumentClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+        public GetDocumentClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) : base(endpoint, signingCertificate) { }
 
         public RetrieveDocumentSetResponseType GetDocument(CommonPcehrHeader header, RetrieveDocumentSetRequestTypeDocumentRequest[] requests)
         {
@@ -87,11 +87,9 @@ namespace Nehta.VendorLibrary.PCEHR
         }
     }
 
-    public class UploadDocumentClient
+    public class UploadDocumentClient : LocalStoreClient
     {
-        private readonly PcehrStore store;
-        public SoapMessages SoapMessages { get; } = new SoapMessages();
-        public UploadDocumentClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+        public UploadDocumentClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) : base(endpoint, signingCertificate) { }
 
         public ProvideAndRegisterDocumentSetRequestType CreateRequestForNewDocument(byte[] package, string formatCode, string formatCodeName, HealthcareFacilityTypeCodes healthcareFacilityType, PracticeSettingTypes practiceSetting)
         {
@@ -113,11 +111,9 @@ namespace Nehta.VendorLibrary.PCEHR
         }
     }
 
-    public class RemoveDocumentClient
+    public class RemoveDocumentClient : LocalStoreClient
     {
-        private readonly PcehrStore store;
-        public SoapMessages SoapMessages { get; } = new SoapMessages();
-        public RemoveDocumentClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+        public RemoveDocumentClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) : base(endpoint, signingCertificate) { }
 
         public RemoveDocument.removeDocumentResponse RemoveDocument(CommonPcehrHeader header, RemoveDocument.removeDocument request)
         {
@@ -125,11 +121,9 @@ namespace Nehta.VendorLibrary.PCEHR
         }
     }
 
-    public class GetChangeHistoryViewClient
+    public class GetChangeHistoryViewClient : LocalStoreClient
     {
-        private readonly PcehrStore store;
-        public SoapMessages SoapMessages { get; } = new SoapMessages();
-        public GetChangeHistoryViewClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+        public GetChangeHistoryViewClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) : base(endpoint, signingCertificate) { }
 
         public GetChangeHistoryView.getChangeHistoryViewResponse GetChangeHistoryView(CommonPcehrHeader header, GetChangeHistoryView.getChangeHistoryView request)
         {
@@ -137,11 +131,9 @@ namespace Nehta.VendorLibrary.PCEHR
         }
     }
 
-    public class GetViewClient
+    public class GetViewClient : LocalStoreClient
     {
-        private readonly PcehrStore store;
-        public SoapMessages SoapMessages { get; } = new SoapMessages();
-        public GetViewClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+        public GetViewClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) : base(endpoint, signingCertificate) { }
 
         public GetView.getViewResponse GetView(CommonPcehrHeader header, GetView.getView request)
         {
@@ -149,11 +141,9 @@ namespace Nehta.VendorLibrary.PCEHR
         }
     }
 
-    public class RegisterPCEHRClient
+    public class RegisterPCEHRClient : LocalStoreClient
     {
-        private readonly PcehrStore store;
-        public SoapMessages SoapMessages { get; } = new SoapMessages();
-        public RegisterPCEHRClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+        public RegisterPCEHRClient(Uri endpoint, X509Certificate2 signingCertificate, X509Certificate2 tlsCertificate) : base(endpoint, signingCertificate) { }
 
         public RegisterPCEHR.registerPCEHRResponse RegisterPCEHR(CommonPcehrHeader header, RegisterPCEHR.registerPCEHR request)
         {

@@ -54,6 +54,7 @@ namespace RenleRio
         private Thread _messagingCapabilitiesThread;
         private MessagingCapabilities _messagingCapabilities;
         private ArgusSMDStatusTracking _argusSMDStatusTracking;
+        private CRLUpdateThread _crlUpdateThread;
         private string _iniLocation;
         private System.ComponentModel.IContainer components;
 
@@ -84,6 +85,7 @@ namespace RenleRio
             _jobThread = new JobThread();
             _erxNotification = new ErxNotification();
             _argusSMDStatusTracking = new ArgusSMDStatusTracking(DaysSinceCurrent);
+            _crlUpdateThread = new CRLUpdateThread();
             _messagingCapabilitiesThread = new Thread(ThreadMessagingCapabilities) { IsBackground = true };
             _messagingCapabilitiesThread.Start();
             ZedLog.ForceLog("Started RenleRio at " + url);
@@ -108,6 +110,8 @@ namespace RenleRio
                 if (_argusSMDStatusTracking != null)
                     _argusSMDStatusTracking.Close();
 
+                if (_crlUpdateThread != null) _crlUpdateThread.Close();
+
                 // Polls up to 600 times at 200 ms, which waits at most about 120 seconds for
                 // everything to report closed.
                 for (int i = 0; i < 600; i++)
@@ -115,7 +119,7 @@ namespace RenleRio
                     // This dereferences every worker without a null check. A worker that was never
                     // started throws here, and the exception is only logged.
                     if (_serviceHost.State == CommunicationState.Closed &&
-                        _erxNotification.IsClosed&& _jobThread.IsClosed && _argusSMDStatusTracking.IsClosed)
+                        _erxNotification.IsClosed&& _jobThread.IsClosed && _argusSMDStatusTracking.IsClosed && _crlUpdateThread.IsClosed)
                     {
                         break;
                     }

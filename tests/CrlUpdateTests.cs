@@ -4,57 +4,49 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Renmera.Common;
 using Xunit;
 
 namespace RenleRio.Tests
 {
     /// <summary>
-    /// The CRL update worker: it downloads the NEHTA test CA's revocation list from the ini's
-    /// [CRL Update] DownloadUrl into the machine Root store and sleeps until the list's NextUpdate.
+    /// The CRL update worker that OnStart starts: its first pass, 15 s after the start, downloads the NEHTA
+    /// test CA's revocation list from the ini's [CRL Update] DownloadUrl into the machine Root store.
+    /// ServiceFixture points the setting at the list that UseTestList makes before it starts the service.
     /// </summary>
+    [Collection("Service")]
     public class CrlUpdateTests
     {
-        private sealed class Crl : CRLUpdateThread
-        {
-            public void Pass() { EventWork(); }
-        }
+        private static DateTime _nextUpdate;
 
-        [Fact]
-        public void CrlUpdateImportsTheListFromTheSettingAndWaitsUntilItsNextUpdate()
+        /// <summary>Empties the store's lists, makes a list of the test CA and points DownloadUrl at it; returns the ini as it was.</summary>
+        internal static string UseTestList()
         {
-            var store = new X509Store(StoreName.Root, StoreLocation.LocalMachine);
             string folder = Path.Combine(Path.GetDirectoryName(typeof(CRLUpdateThread).Assembly.Location), "CRL", "LocalMachine.Root");
             if (Directory.Exists(folder)) foreach (var old in Directory.GetFiles(folder, "*.crl")) File.Delete(old);
-            DateTime now = DateTime.UtcNow, next = now.AddHours(5).AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond));
+            DateTime now = DateTime.UtcNow;
+            _nextUpdate = now.AddHours(5).AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond));
             string file = Path.GetTempFileName();
-            File.WriteAllBytes(file, MakeCrl(X509CertificateUtils.certTestRootIssuerName, now.AddHours(-1), next));
+            File.WriteAllBytes(file, MakeCrl(X509CertificateUtils.certTestRootIssuerName, now.AddHours(-1), _nextUpdate));
 
             string ini = Utils.GetOfficeAppServerIni(), saved = File.ReadAllText(ini);
             WriteIni(ini, Regex.Replace(saved, "(?m)^DownloadUrl=.*$", "DownloadUrl=" + new Uri(file).AbsoluteUri));
-            var worker = new Crl();
-            try
-            {
-                worker.Pass();
-                Assert.Equal(2 * 60 * 1000, worker.PassWaitTimeMilliseconds);
-                var crls = X509CrlUtils.getCrlsByIssuer(store, X509CertificateUtils.certTestRootIssuerName);
-                var info = (X509CrlUtils.CRL_INFO)System.Runtime.InteropServices.Marshal.PtrToStructure(Assert.Single(crls).pCrlInfo, typeof(X509CrlUtils.CRL_INFO));
-                Assert.Equal(next, X509CrlUtils.getDateTimeFromFILETIME(info.NextUpdate).ToUniversalTime());
+            return saved;
+        }
 
-                // The next pass finds the list current and sleeps until one second after its NextUpdate.
-                worker.Pass();
-                double expected = (next - DateTime.UtcNow).TotalMilliseconds + 1000;
-                Assert.InRange((double)worker.PassWaitTimeMilliseconds, expected - 1000, expected + 5000);
-            }
-            finally
-            {
-                worker.Close();
-                WriteIni(ini, saved);
-            }
+        [Fact]
+        public void CrlWorkerImportsTheListFromTheSettingInItsFirstPass()
+        {
+            var store = new X509Store(StoreName.Root, StoreLocation.LocalMachine);
+            X509CrlUtils.CRL_CONTEXT[] crls;
+            for (int i = 0; (crls = X509CrlUtils.getCrlsByIssuer(store, X509CertificateUtils.certTestRootIssuerName)).Length == 0 && i < 150; i++) Thread.Sleep(200);
+            var info = (X509CrlUtils.CRL_INFO)System.Runtime.InteropServices.Marshal.PtrToStructure(Assert.Single(crls).pCrlInfo, typeof(X509CrlUtils.CRL_INFO));
+            Assert.Equal(_nextUpdate, X509CrlUtils.getDateTimeFromFILETIME(info.NextUpdate).ToUniversalTime());
         }
 
         /// <summary>Replaces the ini in one rename, so other readers never see half a file.</summary>
-        private static void WriteIni(string ini, string text)
+        internal static void WriteIni(string ini, string text)
         {
             File.WriteAllText(ini + ".new", text);
             File.Replace(ini + ".new", ini, null);

@@ -26,9 +26,11 @@ namespace RenleRio.Tests
 
         private readonly Service _service = new Service();
         private readonly ChannelFactory<IClinicalWebService> _factory;
+        private readonly string _ini;
 
         public ServiceFixture()
         {
+            _ini = CrlUpdateTests.UseTestList();
             OnOwnThread(_service.Start);
             Port = DatabaseSessionHandler.GetSessions()[0].ServerPort;
             _factory = Factory(IniFileUtils.GetIniSetting(Utils.GetOfficeAppServerIni(), "Web Service", "ListenUrl", ""));
@@ -109,6 +111,7 @@ namespace RenleRio.Tests
         {
             _factory.Abort();
             OnOwnThread(_service.Stop);
+            CrlUpdateTests.WriteIni(Utils.GetOfficeAppServerIni(), _ini);
         }
 
         /// <summary>

@@ -999,14 +999,15 @@ namespace RenleRio
 
                 ZedLog.Log("BuildReferralMessage crsapp " + job);
 
-                string tx;
+                string tx = null;
+                byte[] pdf = null;
                 try
                 {
                     // The recipient's results format decides both the fetch and the segment type:
                     // PDF is added as a binary document, anything else as RTF formatted text.
                     if (messageRecipient.HL7ObservationResultsFormat().Equals(ReferralInfoFormat.hriPDF))
                     {
-                        tx = CrsAppServiceWrapper.GetPDFBlobAsString(_session.ServerPort, job.PatientId, true, job.ReferralId.Value);
+                        pdf = CrsAppServiceWrapper.GetPDFBlob(_session.ServerPort, job.PatientId, true, job.ReferralId.Value);
                     }
                     else
                     {
@@ -1024,7 +1025,7 @@ namespace RenleRio
 
                 if (messageRecipient.HL7ObservationResultsFormat().Equals(ReferralInfoFormat.hriPDF))
                 {
-                    ox.AddBinaryDocument("PDF", tx);
+                    ox.AddBinaryDocument("PDF", pdf);
                 }
                 else
                 {
@@ -1124,12 +1125,13 @@ namespace RenleRio
 
             ZedLog.Log("BuildLetterMessage crsapp " + job);
 
-            string tx;
+            string tx = null;
+            byte[] pdf = null;
             try
             {
                 if (messageRecipient.HL7ObservationResultsFormat().Equals(ReferralInfoFormat.hriPDF))
                 {
-                    tx = CrsAppServiceWrapper.GetPDFBlobAsString(_session.ServerPort, job.PatientId, false, job.DocumentId.Value);
+                    pdf = CrsAppServiceWrapper.GetPDFBlob(_session.ServerPort, job.PatientId, false, job.DocumentId.Value);
                 }
                 else
                 {
@@ -1147,7 +1149,7 @@ namespace RenleRio
 
             if (messageRecipient.HL7ObservationResultsFormat().Equals(ReferralInfoFormat.hriPDF))
             {
-                ox.AddBinaryDocument("PDF", tx);
+                ox.AddBinaryDocument("PDF", pdf);
             }
             else
             {

@@ -63,6 +63,24 @@ namespace RenleRio.Tests
         }
 
         [Fact]
+        public void PdfReferralAndLetterReachAPdfRecipientWithTheirBytesUnchanged()
+        {
+            // A PDF's second line holds bytes above 0x7F, as PDFs do.
+            byte[] pdf = Encoding.GetEncoding("ISO-8859-1").GetBytes("%PDF-1.4\n%\u00e2\u00e3\u00cf\u00d3\n%%EOF\n");
+            foreach (bool isReferral in new[] { true, false })
+            {
+                int id = ServiceFixture.NewId();
+                string folder = Recipient(id, 1, "HL7_OBSERVATION_RESULT_FORMAT=1");
+                if (isReferral) _f.Clinical("INSERT INTO CRS_REFERRAL (REFERRAL_ID, SUBJECT) VALUES (" + id + ", 'Knee pain')");
+                Blob(isReferral ? "INSERT INTO CRS_REF_DOCUMENT (REFERRAL_ID, DOCUMENT_BLOB_TYPE, DOCUMENT_PDF_BLOB) VALUES (" + id + ", 'PDF', @b)"
+                    : "INSERT INTO CRS_PATIENT_DOCUMENT (PATIENT_ID, DOCUMENT_ID, DOCUMENT_TYPE, DOCUMENT_DESCRIPTION, DOCUMENT_PDF_BLOB) VALUES (" + id + ", 1, 'L', 'Results', @b)", pdf);
+
+                string obx = Array.Find(Deliver(id, isReferral, isReferral ? id : 1, folder).Split('\r', '\n'), l => l.StartsWith("OBX|"));
+                Assert.Equal(pdf, Convert.FromBase64String(obx.Split('|')[5].Split('^')[4]));
+            }
+        }
+
+        [Fact]
         public void ReferralJobTakesItsDocumentTypeFromTheReferralTypeRow()
         {
             // The referral type ('R' in CRS_DOCUMENT_TYPE) names a referral's document when it is
@@ -85,7 +103,7 @@ namespace RenleRio.Tests
         /// A patient, its doctor and an address-book recipient (legacy transport, electronic, Argus
         /// provider); the site's send folders point at a fresh temp folder, which is returned.
         /// </summary>
-        private string Recipient(int id, int esendTransport)
+        private string Recipient(int id, int esendTransport, string nameValuePairs = "")
         {
             string folder = Path.Combine(Path.GetTempPath(), "renlerio-hl7-" + id);
             using (var db = new DatabaseAccess(_f.Port))
@@ -99,7 +117,7 @@ namespace RenleRio.Tests
                 db.PatientsExecSql("INSERT INTO REFERRAL_DOCTORS (REFERRAL_DOCTOR_ID, TITLE, GIVEN_NAME, FAMILY_NAME, EHEALTHID, POSTCODE) VALUES (" + id + ", 'Dr', 'Rita', 'Ref', '', '" + id + "')");
                 db.PatientsExecSql("INSERT INTO REFERRAL_DOCTOR_LOCATIONS (REFERRAL_DOCTOR_ID, LOCATION_ID, ORGANISATION_NAME, WORK_ADDRESS_LINE_1, WORK_ADDRESS_LINE_2, WORK_SUBURB_TOWN, POSTCODE, " +
                     "EHEALTHID, PROVIDER_NUMBER, MAIN_LOCATION, TRANSPORT_TYPE, ESEND_TYPE, ESEND_TRANSPORT, DELIVERY_METHOD, NAME_VALUE_PAIRS) " +
-                    "VALUES (" + id + ", 1, 'Specialist Rooms', '3 Low St', '', 'Melbourne', '" + id + "', '', '2426622C', 'Y', 0, 'Argus', " + esendTransport + ", 'E', '')");
+                    "VALUES (" + id + ", 1, 'Specialist Rooms', '3 Low St', '', 'Melbourne', '" + id + "', '', '2426622C', 'Y', 0, 'Argus', " + esendTransport + ", 'E', '" + nameValuePairs + "')");
             }
             string paths = "ARGUS_ESEND_FROM, ARGUS_SEND_PATH, ESEND_FROM, ESEND_PATH, HEALTHLINK_ESEND_FROM, HEALTHLINK_SEND_PATH, OTHER_E_PROV3_ESEND_PATH, OTHER_E_PROV3_FROM, " +
                            "OTHER_E_PROV4_ESEND_PATH, OTHER_E_PROV4_FROM, OTHER_E_PROV5_ESEND_PATH, OTHER_E_PROV5_FROM";

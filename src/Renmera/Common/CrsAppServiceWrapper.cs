@@ -13,9 +13,15 @@ namespace Renmera.Common
             return GetBlobAsString(port, patientId, null, isReferral, "DOCUMENT_BLOB", documentId);
         }
 
-        public static string GetPDFBlobAsString(int port, int patientId, bool isReferral, int documentId)
+        /// <summary>
+        /// The PDF's own bytes, fetched in chunks; a zipped blob gives its first file.
+        /// </summary>
+        public static byte[] GetPDFBlob(int port, int patientId, bool isReferral, int documentId)
         {
-            return GetBlobAsString(port, patientId, null, isReferral, "DOCUMENT_PDF_BLOB", documentId);
+            byte[] data = GetBlob(port, patientId, (isReferral ? "CRS_REF_DOCUMENT" : "CRS_PATIENT_DOCUMENT"), "DOCUMENT_PDF_BLOB", documentId);
+            byte[] pdf;
+            string fileName;
+            return Compression.IsZip(data) && Compression.UnzipFile(data, null, out pdf, out fileName) ? pdf : data;
         }
 
 

@@ -15,9 +15,10 @@ using Xunit;
 namespace RenleRio.Tests
 {
     /// <summary>
-    /// The Argus stand-in (stubs/Argus) as a process on a port of its own, with an address book of three
-    /// services: this practice (the user's own entry), a second practice login's own entry, and a recipient
-    /// that takes eReferrals and GP messages. The site options of the practice point at it.
+    /// The Argus stand-in (stubs/Argus) as a process on a port of its own, with an address book of four
+    /// services: this practice (the user's own entry), a second practice login's own entry, a recipient
+    /// that takes eReferrals and GP messages, and one that takes eReferrals and acknowledges them negatively.
+    /// The site options of the practice point at it.
     /// </summary>
     public sealed class ArgusStubFixture : IDisposable
     {
@@ -31,7 +32,8 @@ namespace RenleRio.Tests
             string book = Path.GetTempFileName();
             File.WriteAllText(book, "<argus><user name='" + User + "' password='" + Password + "' addressbookid='AB-OWN'/><user name='" + Publisher +
                 "' password='" + Password + "' addressbookid='AB-PUB'/><services>" + Service("AB-OWN", OwnHpio) + Service("AB-PUB", PublisherHpio) +
-                Service("AB-REC", RecipientHpio, MessagingServiceCategory.Hl7MdmCdaEreferral, "GP General Practice") + "</services></argus>");
+                Service("AB-REC", RecipientHpio, MessagingServiceCategory.Hl7MdmCdaEreferral, "GP General Practice") +
+                Service("AB-NAK", "8003620000000045", MessagingServiceCategory.Hl7MdmCdaEreferral).Replace("<service>", "<service nack='true'>") + "</services></argus>");
             Root = "http://localhost:" + ServiceFixture.FreePort();
             Url = Root + "/ArgusWebServiceAPI/ArgusWebServiceAPI";
             _process = Start("mono", "\"" + Path.Combine(ServiceFixture.RepoRoot(), "stubs", "Argus", "bin", "Debug", "net48", "ArgusStub.exe") +
@@ -241,7 +243,7 @@ namespace RenleRio.Tests
         }
 
         [Fact]
-        public void StatusTrackingUpdatesEachTrackedDocumentAndMailsTheAcknowledgedOnes()
+        public void StatusTrackingUpdatesEachTrackedDocumentAndMailsTheAcknowledgedAndTheFailedOnes()
         {
             int id = ServiceFixture.NewId();
             var smtp = new StringBuilder();
@@ -251,19 +253,21 @@ namespace RenleRio.Tests
             {
                 ServiceFixture.WaitForPort(smtpPort);
                 _f.Clinical("UPDATE CRS_SITE_OPTIONS SET SA_PMC_SENDER_EMAIL = 'renlerio@localhost', SMTP_SERVER_NAME = 'localhost', SMTP_PORT_NUMBER = '" + smtpPort +
-                            "', IMPORT_EMAIL_1 = 'staff" + id + "@localhost', IMPORT_EMAIL_1_SUCCESS = 'Y', USERNAME_EMAIL_1 = 'U" + id + "'" +
-                            ", IMPORT_EMAIL_2 = '', IMPORT_EMAIL_3 = '', IMPORT_EMAIL_4 = '', IMPORT_EMAIL_5 = ''" +
-                            ", USERNAME_EMAIL_2 = '', USERNAME_EMAIL_3 = '', USERNAME_EMAIL_4 = '', USERNAME_EMAIL_5 = ''");
-                // Two tracked documents: the first is acknowledged by the time the worker asks, the second only delivered.
-                ArgusMessageIdentifier first, second;
+                            "', IMPORT_EMAIL_1 = 'staff" + id + "@localhost', IMPORT_EMAIL_1_SUCCESS = 'Y', IMPORT_EMAIL_1_ERRORS = 'N', USERNAME_EMAIL_1 = 'U" + id + "'" +
+                            ", IMPORT_EMAIL_2 = 'fail" + id + "@localhost', IMPORT_EMAIL_2_SUCCESS = 'N', IMPORT_EMAIL_2_ERRORS = 'Y', USERNAME_EMAIL_2 = 'F" + id + "'" +
+                            ", IMPORT_EMAIL_3 = '', IMPORT_EMAIL_4 = '', IMPORT_EMAIL_5 = '', USERNAME_EMAIL_3 = '', USERNAME_EMAIL_4 = '', USERNAME_EMAIL_5 = ''");
+                // Three tracked documents: the first is acknowledged by the time the worker asks, the second only delivered,
+                // the third acknowledged negatively.
+                ArgusMessageIdentifier first, second, failed;
                 using (var argus = Argus())
                 {
                     first = argus.QueueHL7DocumentByAddressBookId("AB-REC", "AB-OWN", MessagingServiceCategory.Hl7MdmCdaEreferral, Hl7);
+                    failed = argus.QueueHL7DocumentByAddressBookId("AB-NAK", "AB-OWN", MessagingServiceCategory.Hl7MdmCdaEreferral, Hl7);
                     Assert.Equal("", argus.InvokeSendReceive());
                     second = argus.QueueHL7DocumentByAddressBookId("AB-REC", "AB-OWN", MessagingServiceCategory.Hl7MdmCdaEreferral, Hl7);
                     Assert.Equal("", argus.InvokeSendReceive());
                 }
-                foreach (var m in new[] { first, second })
+                foreach (var m in new[] { first, second, failed })
                     _f.Clinical("INSERT INTO OUTBOX_TRACKING (OUTBOX_TRACKING_ID, OUTBOX_CONTENT_ID, ARGUS_MESSAGE_ID, ARGUS_TRACKING_ID, SENT) VALUES ('" +
                                 m.MessageId + "', '" + id + "', '" + m.MessageId + "', '" + m.TrackingId + "', CURRENT_TIMESTAMP)");
 
@@ -273,16 +277,23 @@ namespace RenleRio.Tests
                 // The service's own tracking worker may have taken the pass first; it ends the same way.
                 string status = "SELECT CAST(TRANSPORT_STATUS AS VARCHAR(10)) AS V FROM OUTBOX_TRACKING WHERE ARGUS_MESSAGE_ID = '";
                 Func<string> mailText = () => { lock (smtp) return smtp.ToString(); };
-                for (int i = 0; i < 60 && !mailText().Contains("END MESSAGE"); i++) Thread.Sleep(500);
+                for (int i = 0; i < 60 && mailText().Split(new[] { "END MESSAGE" }, StringSplitOptions.None).Length < 3; i++) Thread.Sleep(500);
                 Assert.Equal("3", _f.ClinicalValue(status + first.MessageId + "'"));
                 Assert.Equal("1", _f.ClinicalValue(status + second.MessageId + "'"));
-                string mail = mailText();
-                Assert.Contains("To: staff" + id + "@localhost", mail);
-                Assert.Contains("Subject: Succeeded messages", mail);
-                Assert.Contains("message id: " + first.MessageId + " with status: ACKNOWLEDGED", mail);
-                Assert.DoesNotContain(second.MessageId, mail);
+                Assert.Equal("4", _f.ClinicalValue(status + failed.MessageId + "'"));
+                string[] mails = mailText().Split(new[] { "END MESSAGE" }, StringSplitOptions.None);
+                string succeeded = Array.Find(mails, m => m.Contains("Subject: Succeeded messages")), failure = Array.Find(mails, m => m.Contains("Subject: Failed messages"));
+                Assert.Contains("To: staff" + id + "@localhost", succeeded);
+                Assert.Contains("message id: " + first.MessageId + " with status: ACKNOWLEDGED;", succeeded);
+                Assert.Contains("To: fail" + id + "@localhost", failure);
+                Assert.Contains("message id: " + failed.MessageId + " with status: ACKNOWLEDGED_ERROR;", failure);
+                Assert.DoesNotContain(second.MessageId, mailText());
+                string intramail = "SELECT i.SUBJECT FROM INTRAMAIL i JOIN MAIL_TO t ON t.MAIL_ID = i.MAIL_ID WHERE t.RECEIVER_NAME = '";
                 using (var db = new DatabaseAccess(_f.Port))
-                    Assert.Equal("Succeeded messages", db.GetStringFromPatient("SUBJECT", "SELECT i.SUBJECT FROM INTRAMAIL i JOIN MAIL_TO t ON t.MAIL_ID = i.MAIL_ID WHERE t.RECEIVER_NAME = 'U" + id + "'"));
+                {
+                    Assert.Equal("Succeeded messages", db.GetStringFromPatient("SUBJECT", intramail + "U" + id + "'"));
+                    Assert.Equal("Failed messages", db.GetStringFromPatient("SUBJECT", intramail + "F" + id + "'"));
+                }
             }
             finally { server.Kill(); server.Dispose(); }
         }

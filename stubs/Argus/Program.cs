@@ -2,9 +2,10 @@
 // State lives in memory: users and sessions, an address book (<service> entries with identifiers, interactions and service
 // categories), the messages queued by queueHL7Document/queueCDAPackage and their statuses. A send/receive (invokeSendReceive,
 // or every --interval seconds) delivers queued messages (UNDELIVERED -> DELIVERED, or ERROR when the recipient does not accept
-// the service category) and turns delivered ones into ACKNOWLEDGED on the next exchange.
+// the service category) and turns delivered ones into ACKNOWLEDGED on the next exchange, or ACKNOWLEDGED_ERROR when the
+// recipient's entry is marked nack="true" (it answers with a negative acknowledgement).
 // Usage: ArgusStub.exe [url] [--data file.xml] [--user name:password[:addressBookId]] [--interval seconds]
-// Data file: <argus><user name="" password="" addressbookid=""/><services><service>..as listAddresses returns..</service></services></argus>
+// Data file: <argus><user name="" password="" addressbookid=""/><services><service [nack="true"]>..as listAddresses returns..</service></services></argus>
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -224,7 +225,7 @@ namespace ArgusStub
                 int failed = 0;
                 foreach (var m in _messages)
                 {
-                    if (m.Status == "DELIVERED") m.Status = "ACKNOWLEDGED";
+                    if (m.Status == "DELIVERED") m.Status = (string)Find(m.RecipientId)?.Attribute("nack") == "true" ? "ACKNOWLEDGED_ERROR" : "ACKNOWLEDGED";
                     else if (m.Status == "UNDELIVERED")
                     {
                         var to = Find(m.RecipientId);

@@ -106,6 +106,7 @@ namespace RenleRio.Tests
             Assert.Equal("IHI", Text(cda, "//c:recordTarget/c:patientRole/c:id/@assigningAuthorityName"));
             Assert.Equal("Doc" + id, Text(cda, "//c:author//c:family"));
             Assert.Equal("Clinic " + id, Text(cda, "//c:custodian//c:name"));
+            Assert.Equal("HPI-O", Text(cda, "//c:custodian//c:id/@assigningAuthorityName"));
             Assert.Contains("Salbutamol 100mcg inhaler; directions: Two puffs when needed; clinical indication: Asthma", cda.OuterXml);
             Assert.Contains("Penicillin; manifestations: Rash", cda.OuterXml);
             Assert.Contains("Influenza vaccine; date: 01/03/2024", cda.OuterXml);
@@ -178,7 +179,7 @@ namespace RenleRio.Tests
         }
 
         [Fact]
-        public void UndatedProcedureFailsTheEventSummaryWithItsValidationMessage()
+        public void UndatedProcedureOrUnknownPatientFailsTheDocumentWithItsValidationMessage()
         {
             int id = Record();
             _f.Clinical("INSERT INTO CRS_PATIENT_PROBLEM (PATIENT_ID, PROBLEM_ID, PROBLEM_TEXT, CURRENT_FLAG) VALUES (" + id + ", " + (id + 1) + ", 'Appendicectomy', 'N')");
@@ -190,6 +191,11 @@ namespace RenleRio.Tests
             Assert.Contains("Procedures[0].ProcedureDateTime - Argument is required", response.ErrorMessage);
             Assert.Equal("", response.CdaAsXml);
             Assert.Equal("", response.CdaAsHtml);
+
+            // A patient that is not in the patients database leaves the subject of care without a person.
+            var unknown = Client.BuildCdaSharedHealthSummary(new CommonCdaParams { ServerPort = _f.Port, PatientId = ServiceFixture.NewId(), DocumentSetId = "1.2.36.99" }, new SharedHealthSummaryParams { ClinicCode = "C" + id, DoctorCode = "D" + id });
+            Assert.Contains("SubjectOfCare.Participant.Person - Argument is required", unknown.ErrorMessage);
+            Assert.Equal("", unknown.CdaAsXml);
         }
 
         [Fact]

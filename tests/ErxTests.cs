@@ -151,8 +151,8 @@ namespace RenleRio.Tests
             string list = Path.Combine(Path.GetTempPath(), "els-" + Guid.NewGuid().ToString("N") + ".xml"), hpio = "800362" + ServiceFixture.NewId().ToString("D10");
             File.WriteAllText(list, "<interactions><interaction serviceCategory=\"http://ns.electronichealth.net.au/smd/sc/ReferralDelivery/2010\" serviceInterface=\"http://ns.electronichealth.net.au/smd/intf/SealedMessageDelivery/TLS/2010\" target=\"http://ns.electronichealth.net.au/id/hi/hpio/1.0/" + hpio + "\" /></interactions>");
 
-            // The look-up reads the site certificate id (none here: the ELS stand-in needs no TLS certificate).
-            _f.Clinical("UPDATE CRS_SITE_OPTIONS SET SITE_CERTIFICATE_ID = '' WHERE SITE_CERTIFICATE_ID IS NULL");
+            // The look-up is made with the site's certificate.
+            _f.Clinical("UPDATE CRS_SITE_OPTIONS SET SITE_CERTIFICATE_ID = '" + PcehrTests.Certificate.Value.SerialNumber + "'");
             var found = Client.DoesInteractionExists(_f.Port, new Uri(list).AbsoluteUri, "http://ns.electronichealth.net.au/smd/sc/ReferralDelivery/2010", "http://ns.electronichealth.net.au/smd/intf/SealedMessageDelivery/TLS/2010", hpio);
             Assert.True(found.response, found.errorMessage);
             Assert.False(Client.DoesInteractionExists(_f.Port, new Uri(list).AbsoluteUri, "http://ns.electronichealth.net.au/smd/sc/EventSummary/2010", "http://ns.electronichealth.net.au/smd/intf/SealedMessageDelivery/TLS/2010", hpio).response);

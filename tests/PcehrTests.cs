@@ -28,7 +28,7 @@ namespace RenleRio.Tests
         private const string Hpio = "8003621566684455";
         private const string PcehrStoreRepositoryId = "2.25.1";   // the repositoryUniqueId of the stand-in's store
         private static readonly string Store = Path.Combine(Path.GetTempPath(), "renlerio-pcehr");
-        private static readonly Lazy<X509Certificate2> Certificate = new Lazy<X509Certificate2>(MachineCertificate);
+        internal static readonly Lazy<X509Certificate2> Certificate = new Lazy<X509Certificate2>(MachineCertificate);
         private readonly ServiceFixture _f;
         private IClinicalWebService Client { get { return _f.Client; } }
 
@@ -184,6 +184,12 @@ namespace RenleRio.Tests
             const string undefined = "HPII and User Id undefined";
             Assert.Contains(undefined, Client.GetDocumentHistory(_f.Port, vo, "1.2.3").errorMessage);
             Assert.Contains(undefined, Client.GetPcehrView(_f.Port, vo, new PcehrViewCriteria { FromDate = DateTime.Today, ToDate = DateTime.Today }).errorMessage);
+
+            // Without the organisation's certificate in the machine store the record cannot be asked.
+            _f.Clinical("UPDATE CRS_SITE_OPTIONS SET SITE_CERTIFICATE_ID = 'ABSENT'");
+            var found = Client.DoesPcehrExist(_f.Port, Vo(NewRecord()));
+            Assert.Contains("certificate is not provided", found.errorMessage);
+            Assert.Null(found.response);
         }
 
         [Fact]

@@ -27,10 +27,6 @@ namespace RenleRio.WebService
 	public class SharedHealthSummaryBuilder : BuilderBase
 	{
 		/// <summary>
-		/// Returns the generated XML, or an empty string with errorMessage set; callers must check
-		/// errorMessage rather than rely on an exception.
-		/// </summary>
-		/// <summary>
 		/// Reads a Shared Health Summary dump file as the PCEHR returns it (a CDA package, or the CDA
 		/// document itself) and returns the CDA document's XML.
 		/// </summary>
@@ -44,6 +40,10 @@ namespace RenleRio.WebService
 			return System.Text.Encoding.UTF8.GetString(data);
 		}
 
+		/// <summary>
+		/// Returns the generated XML, or an empty string with errorMessage set; callers must check
+		/// errorMessage rather than rely on an exception.
+		/// </summary>
 		public string BuildCdaSharedHealthSummary(CommonCdaParams commonParam, SharedHealthSummaryParams shsParam, out string errorMessage)
 		{
 			// Null parameters return early with a message instead of throwing, so the caller

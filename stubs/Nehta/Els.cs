@@ -32,8 +32,9 @@ namespace Nehta.VendorLibrary.SM.ELS
     public class ELSClient
     {
         private readonly Uri endpoint;
+        private readonly X509Certificate2 tlsCertificate;
 
-        public ELSClient(Uri endpoint, X509Certificate2 tlsCertificate) { this.endpoint = endpoint; }
+        public ELSClient(Uri endpoint, X509Certificate2 tlsCertificate) { this.endpoint = endpoint; this.tlsCertificate = tlsCertificate; }
 
         /// <summary>The listed interactions of the target, in the requested categories and interfaces (all when none is requested).</summary>
         public InteractionType[] ListInteractions(InteractionRequestType request)
@@ -55,6 +56,8 @@ namespace Nehta.VendorLibrary.SM.ELS
 
         private InteractionType[] Interactions()
         {
+            if (tlsCertificate == null) // as the service is, the list is reached only over TLS with the organisation's certificate
+                throw new InvalidOperationException("The client certificate is not provided: the ELS is called with the organisation's certificate");
             if (endpoint == null || !endpoint.IsFile)
                 throw new NotSupportedException("The ELS stand-in reads the interactions from a file: the endpoint must be a file: URI, not " + endpoint);
             Func<XElement, string, string> value = (e, name) => (string)e.Attribute(name) ?? (string)e.Element(name);

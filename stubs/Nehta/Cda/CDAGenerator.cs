@@ -176,6 +176,7 @@ namespace Nehta.VendorLibrary.CDA.Generator
             {
                 if (document.SCSContext.Author == null) missing.Add(name + ".SCSContext.Author");
                 if (document.SCSContext.SubjectOfCare?.Participant == null) missing.Add(name + ".SCSContext.SubjectOfCare.Participant");
+                else if (document.SCSContext.SubjectOfCare.Participant.Person == null) missing.Add(name + ".SCSContext.SubjectOfCare.Participant.Person");
             }
             if (missing.Count > 0)
                 throw new ValidationException(missing.Select(m => new ValidationMessage { Message = m + " - Argument is required\r\n" }).ToList());

@@ -20,7 +20,8 @@ namespace Nehta.VendorLibrary.CDA.Common.Enums
     public enum NCTISGlobalStatementValues { NotAsked, NoneKnown, NoneSupplied, NotApplicable }
     public enum AddressPurpose { H, B, Work = B, Home = H }
     public enum AustralianState { NSW, VIC, QLD, SA, WA, TAS, NT, ACT, Other }
-    public enum HealthIdentifierType { HPII, Hpii = HPII, HPIO, IHI, Ihi = IHI }
+    /// <summary>The default, HPIO, is the organisation's identifier (the clinic's and the practice's HPI-O are made with default(HealthIdentifierType)).</summary>
+    public enum HealthIdentifierType { HPIO, HPII, Hpii = HPII, IHI, Ihi = IHI }
     public enum OrganisationNameUsage { NameOfOrganisation, OrganisationCommonName }
     public enum AddressAbsentIndicator { NI }
     public enum RecipientType { Primary, Secondary }

@@ -38,12 +38,17 @@ namespace Nehta.VendorLibrary.PCEHR
         private static string Xml(object o) { return o == null ? "" : o.SerializeToXml().DocumentElement.OuterXml; }
     }
 
-    /// <summary>What every client shares: the local record store its endpoint names, and the messages of its last call.</summary>
+    /// <summary>
+    /// What every client shares: the local record store its endpoint names, and the messages of its last call. As the
+    /// national service is, the store is reached only with the organisation's certificate: a call without one fails.
+    /// </summary>
     public abstract class LocalStoreClient
     {
-        internal readonly PcehrStore store;
+        private readonly PcehrStore _store;
+        private readonly X509Certificate2 _certificate;
         public SoapMessages SoapMessages { get; } = new SoapMessages();
-        protected LocalStoreClient(Uri endpoint, X509Certificate2 signingCertificate) { store = new PcehrStore(endpoint, signingCertificate); }
+        protected LocalStoreClient(Uri endpoint, X509Certificate2 signingCertificate) { _store = new PcehrStore(endpoint, signingCertificate); _certificate = signingCertificate; }
+        internal PcehrStore store => _certificate != null ? _store : throw new InvalidOperationException("The client certificate is not provided: the PCEHR is called with the organisation's certificate");
     }
 
     public class DoesPCEHRExistClient : LocalStoreClient

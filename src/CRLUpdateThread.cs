@@ -114,8 +114,9 @@ namespace RenleRio
             }
             finally
             {
-                // The response stream is closed even if copying or importing throws.
+                // The response stream and the web client are closed even if copying or importing throws.
                 data.Close();
+                client.Dispose();
             }
         }
     }

@@ -99,9 +99,12 @@ namespace RenleRio
         {
             try
             {
-                // If _serviceHost is null, this throws right away, and the catch below skips
-                // closing the other workers.
-                _serviceHost.Close();
+                // A faulted host is aborted, since Close would throw and skip closing the workers;
+                // a host that was never created is left alone.
+                if (_serviceHost != null && _serviceHost.State == CommunicationState.Faulted)
+                    _serviceHost.Abort();
+                else if (_serviceHost != null)
+                    _serviceHost.Close();
 
                 if (_erxNotification != null) _erxNotification.Close();
 
@@ -116,10 +119,10 @@ namespace RenleRio
                 // everything to report closed.
                 for (int i = 0; i < 600; i++)
                 {
-                    // This dereferences every worker without a null check. A worker that was never
-                    // started throws here, and the exception is only logged.
-                    if (_serviceHost.State == CommunicationState.Closed &&
-                        _erxNotification.IsClosed&& _jobThread.IsClosed && _argusSMDStatusTracking.IsClosed && _crlUpdateThread.IsClosed)
+                    // A host or worker that was never created counts as closed.
+                    if ((_serviceHost == null || _serviceHost.State == CommunicationState.Closed) &&
+                        (_erxNotification == null || _erxNotification.IsClosed) && (_jobThread == null || _jobThread.IsClosed) &&
+                        (_argusSMDStatusTracking == null || _argusSMDStatusTracking.IsClosed) && (_crlUpdateThread == null || _crlUpdateThread.IsClosed))
                     {
                         break;
                     }

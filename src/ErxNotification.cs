@@ -236,8 +236,8 @@ namespace RenleRio
         private List<PrescriptionType> ProcessPrescriptions(
             XElement prescriptions)
         {
-            // These values are declared outside the loop, so a prescription lacking SCID or
-            // OriginalSCID keeps the previous prescription's value.
+            // These values are declared outside the loop and cleared for each prescription, so a
+            // prescription lacking SCID or OriginalSCID does not keep the previous one's value.
             string scid = "";
             string originalScid = "";
             string parentScid = "";
@@ -245,6 +245,8 @@ namespace RenleRio
 
             foreach (XElement prescriptionElement in prescriptions.Elements())
             {
+                scid = "";
+                originalScid = "";
                 foreach (XElement unitElement in
                     prescriptionElement.Elements())
                 {

@@ -546,7 +546,7 @@ namespace RenleRio
                     string replacedValue = rx.Replace(originalValue, meval, 1);
 
 
-                    package.CreateRootDocument(Encoding.ASCII.GetBytes(replacedValue));
+                    package.CreateRootDocument(Encoding.UTF8.GetBytes(replacedValue));
                 }
                 else if (string.Compare(fileName, "cda.html", true) != 0
                     && !compressionFileDetail.Filename.StartsWith("cdaparam", StringComparison.CurrentCultureIgnoreCase)
@@ -1064,8 +1064,9 @@ namespace RenleRio
 
             NewMessage(job, messageRecipient, msg, true);
 
-            // No letter segments can be built without a document id.
-            if (job.DocumentId == null) return null;
+            // Without a document id no letter segments can be built, so the message has only a
+            // header and is still written, as a referral without a referral id is.
+            if (job.DocumentId == null) return msg;
 
             string documentId = job.DocumentId.Value.ToString(CultureInfo.InvariantCulture);
             ReferralSegment refer = msg.AddReferralSegment();

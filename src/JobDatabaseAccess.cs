@@ -395,7 +395,7 @@ namespace RenleRio
 
                         job.DoctorCode = reader.GetString(reader.GetOrdinal("FROM_DOCTOR_CODE"));
                         job.StaffCode = reader.GetString(reader.GetOrdinal("FROM_STAFF_CODE"));
-                        job.PCEHR_UserName = reader.GetString(reader.GetOrdinal("PCEHR_USERNAME"));
+                        job.PCEHR_UserName = reader.IsDBNull(reader.GetOrdinal("PCEHR_USERNAME")) ? "" : reader.GetString(reader.GetOrdinal("PCEHR_USERNAME"));
                         job.ClinicCode = reader.GetString(reader.GetOrdinal("FROM_CLINIC_CODE"));
 
                         ZedLog.Log("GetOutboxContent reader done. " + job);
@@ -684,12 +684,11 @@ namespace RenleRio
 
                         MessageRecipient recipient = null;
 
-                        if (addressbookId != null)
+                        // As for the primary recipient, the address book needs both the id and the
+                        // location.
+                        if (addressbookId != null && addressbookLocationId != null)
                         {
-                            // This reads ADDRESSBOOK_LOCATION_ID directly rather than the
-                            // addressbookLocationId checked above.
-                            recipient = GetRecipientDetailsForAddressBook(reader.GetInt32(reader.GetOrdinal("ADDRESSBOOK_ID")),
-                                                                          reader.GetInt32(reader.GetOrdinal("ADDRESSBOOK_LOCATION_ID")));
+                            recipient = GetRecipientDetailsForAddressBook(addressbookId.Value, addressbookLocationId.Value);
                         }
                         else if (repositoryId != null)
                         {

@@ -288,11 +288,11 @@ namespace RenleRio.Tests
                 Assert.Contains("To: fail" + id + "@localhost", failure);
                 Assert.Contains("message id: " + failed.MessageId + " with status: ACKNOWLEDGED_ERROR;", failure);
                 Assert.DoesNotContain(second.MessageId, mailText());
-                string intramail = "SELECT i.SUBJECT FROM INTRAMAIL i JOIN MAIL_TO t ON t.MAIL_ID = i.MAIL_ID WHERE t.RECEIVER_NAME = '";
+                string intramail = "SELECT i.SUBJECT || '|' || i.SENDER_NAME AS SUBJECT FROM INTRAMAIL i JOIN MAIL_TO t ON t.MAIL_ID = i.MAIL_ID WHERE t.RECEIVER_NAME = '";
                 using (var db = new DatabaseAccess(_f.Port))
                 {
-                    Assert.Equal("Succeeded messages", db.GetStringFromPatient("SUBJECT", intramail + "U" + id + "'"));
-                    Assert.Equal("Failed messages", db.GetStringFromPatient("SUBJECT", intramail + "F" + id + "'"));
+                    Assert.Equal("Succeeded messages|renlerio@localhost", db.GetStringFromPatient("SUBJECT", intramail + "U" + id + "'"));
+                    Assert.Equal("Failed messages|renlerio@localhost", db.GetStringFromPatient("SUBJECT", intramail + "F" + id + "'"));
                 }
             }
             finally { server.Kill(); server.Dispose(); }

@@ -137,7 +137,7 @@ namespace RenleRio.Tests
 
             var refused = new FakeArgus { ["getAddress"] = "<services>" + Service("AB1") + "</services>", ["queueHL7Document"] = Error };
             var e = Assert.Throws<ArgusSendException>(() => refused.Wrapper().QueueHL7DocumentByAddressBookId("AB1", "AB1", Referral, "MSH|"));
-            Assert.Contains("<errorcode>101</errorcode>", e.Message);
+            Assert.Equal("Error sending HL7 via ArgusSMD - Argus Error 101 - Bad session", e.Message);
         }
 
         [Fact]

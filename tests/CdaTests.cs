@@ -95,6 +95,7 @@ namespace RenleRio.Tests
         public void SharedHealthSummaryCarriesPatientMedicineProblemAllergyAndImmunisation()
         {
             int id = Record();
+            _f.Clinical("UPDATE CRS_PATIENT_PROBLEM SET ONSET_PRECISION = 1 WHERE PROBLEM_ID = " + id);   // onset known to the month
             var shs = new SharedHealthSummaryParams
             {
                 ClinicCode = "C" + id, DoctorCode = "D" + id, DoctorOccupation = "GeneralMedicalPractitioner",
@@ -110,7 +111,7 @@ namespace RenleRio.Tests
             Assert.Contains("Salbutamol 100mcg inhaler; directions: Two puffs when needed; clinical indication: Asthma", cda.OuterXml);
             Assert.Contains("Penicillin; manifestations: Rash", cda.OuterXml);
             Assert.Contains("Influenza vaccine; date: 01/03/2024", cda.OuterXml);
-            Assert.Contains("Asthma", Text(cda, "//c:section[c:title='Medical History']"));
+            Assert.Contains("Asthma; onset: 05/2020", Text(cda, "//c:section[c:title='Medical History']"));
         }
 
         [Fact]
@@ -163,6 +164,13 @@ namespace RenleRio.Tests
                     {
                         DiagnosticType = 1, AttachmentType = 1, ReportFileName = "fbc" + id + ".pdf", ReportName = "Full blood count", ReportStatus = 2,
                         ReportDate = "20240301", NarativeCDA = "", Attachment = System.Convert.ToBase64String(Encoding.ASCII.GetBytes("%PDF-1.4 test"))
+                    },
+                    // An undated imaging result, and another result that is only its PDF.
+                    new DiagnosticInvestigationParams { DiagnosticType = 2, AttachmentType = 0, ReportFileName = "", ReportName = "Chest X-ray", ReportStatus = 2, ReportDate = "", NarativeCDA = "Clear", Attachment = "" },
+                    new DiagnosticInvestigationParams
+                    {
+                        DiagnosticType = 0, AttachmentType = 1, ReportFileName = "ecg" + id + ".pdf", ReportName = "ECG", ReportStatus = 2,
+                        ReportDate = "202403", NarativeCDA = "", Attachment = System.Convert.ToBase64String(Encoding.ASCII.GetBytes("%PDF-1.4 ecg"))
                     }
                 }
             };
@@ -176,6 +184,32 @@ namespace RenleRio.Tests
             Assert.Contains("Problem/diagnosis: Asthma", Text(cda, "//c:section[c:title='Diagnoses/Interventions']"));
             Assert.Contains("Pathology: Full blood count; observed: 01/03/2024; status: Final", Text(cda, "//c:section[c:title='Diagnostic Investigations']"));
             Assert.Equal("fbc" + id + ".pdf", Text(cda, "//c:linkHtml/@href"));
+            Assert.Contains("Chest X-ray", Text(cda, "//c:section[c:title='Diagnostic Investigations']"));
+            Assert.Equal("ecg" + id + ".pdf", Text(cda, "(//c:linkHtml)[2]/@href"));
+        }
+
+        [Fact]
+        public void EventSummaryMedicineCodesCarryTheSnomedVersionUrlAndUncodedChangesNone()
+        {
+            int id = Record();
+            _f.Clinical("UPDATE CRS_PATIENT_DRUG SET LINK_AMT_NODE = '<code code=\"1234\" codeSystemVersion=\"20140531\" displayName=\"Salbutamol\"/>' WHERE DRUG_ID = " + id);
+            _f.Clinical("INSERT INTO CRS_PATIENT_DRUG (PATIENT_ID, DRUG_ID, SHORT_DESC, CURRENT_FLAG) VALUES (" + id + ", " + (id + 1) + ", 'Cetirizine 10mg', 'Y')");
+            var changes = new List<EsMedicationParams>
+            {
+                new EsMedicationParams { drugId = id, changeType = 1, recommOrChange = 0, changeReason = "" },
+                new EsMedicationParams { drugId = id + 1, changeType = 1, recommOrChange = 0, changeReason = "" }
+            };
+
+            List<Nehta.VendorLibrary.CDA.SCSModel.IMedicationItem> items;
+            using (var db = new DatabaseAccess(_f.Port))
+                items = new RenleRio.WebService.DB.EsMedicationListCreator(db) { medicationParams = changes }
+                    .createMedications<Nehta.VendorLibrary.CDA.SCSModel.IMedicationItem>(id, new[] { id, id + 1 });
+
+            const string version = "http://snomed.info/sct/32506021000036107/version/20140531";
+            Assert.Equal(version, items[0].Medicine.CodeSystemVersion);
+            Assert.Equal(version, items[0].ChangeType.CodeSystemVersion);
+            Assert.Null(items[1].ChangeType.CodeSystemVersion);
+            Assert.Null(items[1].ChangeStatus.CodeSystemVersion);
         }
 
         [Fact]

@@ -85,6 +85,29 @@ namespace RenleRio.Tests
         }
 
         [Fact]
+        public void Provider_without_an_hpii_gets_no_hpii_repeat()
+        {
+            var prd = new ProviderSegment(new HL7Encoding(), Role.Referring, new Provider { Name = new Person("Jones", "Ann", ""), ProviderNumber = "P1", HpiI = null });
+
+            Assert.DoesNotContain("NPI", prd.GetHL7TextLine());
+            Assert.Equal("P1", prd.ProviderNumber);
+        }
+
+        [Fact]
+        public void Patient_phone_numbers_read_back_and_are_replaced_in_place()
+        {
+            var pid = new PatientSegment(new HL7Encoding());
+            pid.HomePhone = "0390000000";
+            pid.Email = "ann@example.org";
+            pid.HomePhone = "0391111111";
+
+            Assert.Equal("0391111111", pid.HomePhone);
+            Assert.Equal("ann@example.org", pid.Email);
+            Assert.Equal("", pid.WorkPhone);
+            Assert.Equal(2, pid.GetFieldRepeatCount(13));
+        }
+
+        [Fact]
         public void Referring_providers_are_appended_as_repeats()
         {
             var pv1 = new PatientVisitSegment(new HL7Encoding());
@@ -99,7 +122,8 @@ namespace RenleRio.Tests
         {
             var seg = new EventSegment(new HL7Encoding());
             var local = new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Local);
-            string offset = ((DateTimeOffset)local).Offset.Hours.ToString("+00") + ((DateTimeOffset)local).Offset.Minutes.ToString("00");
+            TimeSpan localOffset = ((DateTimeOffset)local).Offset;
+            string offset = (localOffset < TimeSpan.Zero ? "-" : "+") + localOffset.Duration().ToString("hhmm");
 
             Assert.Equal("20240102030405" + offset, seg.ConvertDateTimeToHL7DateTime(local));
             Assert.Equal("20240102030405" + offset, seg.ConvertDateTimeToHL7DateTime(local.ToUniversalTime()));
@@ -108,6 +132,9 @@ namespace RenleRio.Tests
 
             Assert.Equal(new DateTimeOffset(2024, 1, 1, 12, 0, 0, TimeSpan.FromHours(10)).LocalDateTime,
                 HL7Segment.ConvertHL7DateTimeToDateTime("20240101120000.1234+1000"));
+            Assert.Equal(new DateTimeOffset(2024, 1, 1, 12, 0, 0, TimeSpan.FromHours(-5)).LocalDateTime,
+                HL7Segment.ConvertHL7DateTimeToDateTime("20240101120000.12-0500"));
+            Assert.Equal(new DateTime(2024, 1, 1, 12, 0, 0), HL7Segment.ConvertHL7DateTimeToDateTime("20240101120000.5"));
             Assert.Equal(new DateTime(2024, 1, 1), HL7Segment.ConvertHL7DateTimeToDateTime("20240101"));
             Assert.Null(HL7Segment.ConvertHL7DateTimeToDateTime("not a date"));
         }

@@ -221,10 +221,9 @@ namespace RenleRio.Tests
             Assert.Equal("3", _f.ClinicalValue("SELECT PCEHR_UPLOAD_STATUS AS V FROM CRS_PATIENT_DOCUMENT WHERE PATIENT_ID = " + patient));
         }
 
-        [Fact]
-        public void RegisterPcehrCreatesTheRecordAndStoresTheStatus()
+        /// <summary>An assisted registration of a new patient with that IHI; returns its id.</summary>
+        private int Registration(string ihi)
         {
-            string ihi = NewIhi();
             int id = ServiceFixture.NewId();
             Patients("INSERT INTO PCEHR_ASSISTED_REGISTRATION (ASSISTED_REGISTRATION_ID, PAT_PATIENT_ID, PAT_FAMILY_NAME, PAT_GIVEN_NAME, PAT_INITIAL, PAT_DOB, "
                      + "PAT_GENDER, PAT_MEDICARE, PAT_VETERAN, PAT_IHI, ATSI, REP_PATIENT_ID, REP_FAMILY_NAME, REP_GIVEN_NAME, REP_INITIAL, REP_GENDER, REP_MEDICARE, "
@@ -232,13 +231,51 @@ namespace RenleRio.Tests
                      + "CONSENT_CHILD_IMMUNISATION, IDENTITY_VERIFIC_METHOD, IDENTITY_VERIFIC_CODE, IDENTITY_SMS, IDENTITY_EMAIL, REGISTRATION_STAFF_ID, REGISTRATION_DATE) "
                      + "VALUES (" + id + ", " + id + ", 'Citizen', 'Jane', 'J', '1980-05-17', 'F', '', '', '" + ihi + "', 0, 0, '', '', '', '', '', '', 'N', "
                      + "'Y', 'Y', 'Y', 'Y', 'N', 'N', 0, 0, '', '', 'REG1', CURRENT_TIMESTAMP)");
+            return id;
+        }
 
+        private string RegistrationStatus(int id)
+        {
+            using (var db = new DatabaseAccess(_f.Port))
+                return db.GetStringFromPatient("V", "SELECT REGISTRATION_STATUS AS V FROM PCEHR_ASSISTED_REGISTRATION WHERE ASSISTED_REGISTRATION_ID = " + id);
+        }
+
+        [Fact]
+        public void RegisterPcehrCreatesTheRecordAndStoresTheStatus()
+        {
+            string ihi = NewIhi();
+            int id = Registration(ihi);
             var registered = Client.RegisterPCEHR(_f.Port, id, Convert.ToBase64String(Encoding.UTF8.GetBytes("consent form")));
             Assert.Null(registered.errorMessage);
             Assert.Equal(ihi, registered.response.ihiNumber);
             Assert.True(File.Exists(Path.Combine(Store, ihi, "registration.xml")));
-            using (var db = new DatabaseAccess(_f.Port))
-                Assert.Equal("0", db.GetStringFromPatient("V", "SELECT REGISTRATION_STATUS AS V FROM PCEHR_ASSISTED_REGISTRATION WHERE ASSISTED_REGISTRATION_ID = " + id));
+            Assert.Equal("0", RegistrationStatus(id));
+        }
+
+        private static int CertificateCallbacks()
+        {
+            var callbacks = System.Net.ServicePointManager.ServerCertificateValidationCallback;
+            return callbacks == null ? 0 : callbacks.GetInvocationList().Count(c => c.Method.Name == "ValidateServiceCertificate");
+        }
+
+        /// <summary>The service's own workers may hold the callback for a moment; a leaked one stays.</summary>
+        private static int CertificateCallbacksSettled(int expected)
+        {
+            for (int i = 0; i < 20 && CertificateCallbacks() != expected; i++) System.Threading.Thread.Sleep(250);
+            return CertificateCallbacks();
+        }
+
+        [Fact]
+        public void ARequestThatCannotBeBuiltLeavesNoCertificateCallbackAndFailsTheRegistration()
+        {
+            int before = CertificateCallbacks();
+            Assert.Throws<System.ServiceModel.FaultException>(() => Client.GetDocumentListSearch(_f.Port, Vo(NewRecord()), new PcehrSearchCriteria { DocStatus = "0", ClassCode = "x" }));
+            Assert.Equal(before, CertificateCallbacksSettled(before));
+
+            int id = Registration(NewIhi());
+            Assert.NotNull(Client.RegisterPCEHR(_f.Port, id, "not base64!").errorMessage);
+            Assert.Equal("1", RegistrationStatus(id));
+            Assert.Equal(before, CertificateCallbacksSettled(before));
         }
 
         [Fact]
@@ -270,6 +307,7 @@ namespace RenleRio.Tests
             Assert.Equal(uploaded, entry.DocumentId);
             Assert.StartsWith("2.25.", entry.DocumentId);
             Assert.Equal(Hpio, entry.AuthorOrganisation);
+            Assert.Equal("Shared Health Summary of Zoë", entry.Title);
         }
 
         [Fact]
@@ -304,7 +342,7 @@ namespace RenleRio.Tests
         private string QueueAndRunUpload(int id, int documentId, int setId, int version)
         {
             string cda = "<ClinicalDocument xmlns=\"urn:hl7-org:v3\"><id root=\"" + Guid.NewGuid() + "\" /><code code=\"60591-5\" displayName=\"Shared Health Summary\"/>"
-                         + "<title>Shared Health Summary</title><effectiveTime value=\"" + DateTime.Now.ToString("yyyyMMddHHmmss") + "\"/></ClinicalDocument>";
+                         + "<title>Shared Health Summary of Zoë</title><effectiveTime value=\"" + DateTime.Now.ToString("yyyyMMddHHmmss") + "\"/></ClinicalDocument>";
             var zip = new MemoryStream();
             using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
             using (var writer = new StreamWriter(archive.CreateEntry("cda.xml").Open())) writer.Write(cda);

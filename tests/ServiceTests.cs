@@ -74,7 +74,7 @@ namespace RenleRio.Tests
         }
 
         [Fact]
-        public void ExecSqlReadsEitherDatabaseAndReportsABadStatement()
+        public void ExecSqlReadsEitherDatabaseChangesNothingAndReportsABadStatement()
         {
             int id = ServiceFixture.NewId();
             _f.Clinical("INSERT INTO CRS_LABORATORY (LAB_ID, LAB_NAME) VALUES (" + id + ", 'Lab " + id + "')");
@@ -83,7 +83,15 @@ namespace RenleRio.Tests
 
             Assert.Equal("Lab " + id, Client.ExecSql(_f.Port, "LAB_NAME", "SELECT LAB_NAME FROM CRS_LABORATORY WHERE LAB_ID = " + id, true));
             Assert.Equal("VIC", Client.ExecSql(_f.Port, "STATE", "SELECT STATE FROM POSTCODES WHERE POSTCODE = '" + id + "'", false));
-            Assert.StartsWith("Exception!", Client.ExecSql(_f.Port, "X", "SELECT X FROM NO_SUCH_TABLE", true));
+            string bad = Client.ExecSql(_f.Port, "X", "SELECT X FROM NO_SUCH_TABLE", true);
+            Assert.StartsWith("Exception!", bad);
+            Assert.DoesNotContain("FirebirdSql.Data", bad);   // the message only, not the exception's type and stack
+
+            // The caller's text can read but not write.
+            Assert.StartsWith("Exception!", Client.ExecSql(_f.Port, "X", "UPDATE CRS_LABORATORY SET LAB_NAME = 'Changed' WHERE LAB_ID = " + id, true));
+            Assert.StartsWith("Exception!", Client.ExecSql(_f.Port, "X", "DELETE FROM POSTCODES WHERE POSTCODE = '" + id + "'", false));
+            Assert.Equal("Lab " + id, Client.ExecSql(_f.Port, "LAB_NAME", "SELECT LAB_NAME FROM CRS_LABORATORY WHERE LAB_ID = " + id, true));
+            Assert.Equal("VIC", Client.ExecSql(_f.Port, "STATE", "SELECT STATE FROM POSTCODES WHERE POSTCODE = '" + id + "'", false));
         }
 
         [Fact]
@@ -130,6 +138,7 @@ namespace RenleRio.Tests
             Assert.Equal("3", Count("OUTBOX_CONTENT_RECIPIENT", ids));
             Assert.Equal("3", Count("OUTBOX_TRACKING", ids));
             Assert.Equal("1", Count("JOB_OUTBOX_CONTENT", ids));
+            Assert.Equal("none", _f.ClinicalValue("SELECT COALESCE(PCEHR_USERNAME, 'none') AS V FROM OUTBOX_CONTENT WHERE PATIENT_ID = " + patient));
             Assert.Equal("1", _f.ClinicalValue("SELECT CAST(COUNT(*) AS VARCHAR(10)) AS V FROM JOB j JOIN JOB_OUTBOX_CONTENT c ON c.JOB_ID = j.JOB_ID WHERE j.JOB_TYPE_ID = 1 AND j.LOCK_OWNER IS NULL AND c.OUTBOX_CONTENT_ID IN (" + ids + ")"));
 
             int user = ServiceFixture.NewId();
@@ -167,6 +176,24 @@ namespace RenleRio.Tests
             Assert.True(Client.doesDocumentExist(_f.Port, patient, "1.2.36.99." + patient + ".2", "REPO", DocumentEntity.deDocument));
             Assert.False(Client.doesDocumentExist(_f.Port, patient, "1.2.36.99." + patient, "OTHER", DocumentEntity.deDocument));
             Assert.False(Client.doesDocumentExist(_f.Port, patient, "1.2.36.98." + patient, "REPO", DocumentEntity.deDocument));
+
+            // An id that only starts like a stored one is not that document.
+            _f.Clinical("INSERT INTO CRS_PATIENT_DOCUMENT (PATIENT_ID, DOCUMENT_ID, PCEHR_DOCUMENT_ID, PCEHR_REPOSITORY_ID) VALUES (" + patient + ", 7, '1.2.36.97." + patient + "0', 'REPO')");
+            Assert.False(Client.doesDocumentExist(_f.Port, patient, "1.2.36.97." + patient, "REPO", DocumentEntity.deDocument));
+            Assert.True(Client.doesDocumentExist(_f.Port, patient, "1.2.36.97." + patient + "0", "REPO", DocumentEntity.deDocument));
+        }
+
+        [Fact]
+        public void SqlDatesAreReadByFirebirdWhateverTheCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");   // dots between day, month and year
+            try
+            {
+                using (var db = new DatabaseAccess(_f.Port))
+                    Assert.Equal("2024-01-31 14:05:00.0000", db.GetStringFromClinical("V", "SELECT CAST(CAST(" + db.SqlInsertUpdateDateTime(new DateTime(2024, 1, 31, 14, 5, 0)) + " AS TIMESTAMP) AS VARCHAR(30)) AS V FROM RDB$DATABASE"));
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         private sealed class Jobs : JobThread

@@ -1142,8 +1142,11 @@ namespace RenleRio.CRSAppServer {
             return base.Channel.UpdateTravelVaccinationsFromRenmera(request);
         }
         
-        public bool UpdateTravelVaccinationsFromRenmera() {
+        public bool UpdateTravelVaccinationsFromRenmera(object TravelVaccinations, string PriceHigh, string PriceLow) {
             UpdateTravelVaccinationsFromRenmeraRequest inValue = new UpdateTravelVaccinationsFromRenmeraRequest();
+            inValue.TravelVaccinations = TravelVaccinations;
+            inValue.PriceHigh = PriceHigh;
+            inValue.PriceLow = PriceLow;
             UpdateTravelVaccinationsFromRenmeraResponse retVal = ((IBinaryFile)(this)).UpdateTravelVaccinationsFromRenmera(inValue);
             return retVal.@return;
         }

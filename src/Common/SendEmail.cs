@@ -25,39 +25,39 @@ namespace RenleRio.Common
                 try
                 {
                     string[] toAddresses = mailDetails.toAddresses.Split(';');
-                    MailMessage msg = new MailMessage();
-
-                    msg.From = new MailAddress(mailDetails.senderAddress);
-                    msg.Subject = mailDetails.subject;
-                    msg.Body = mailDetails.body;
-
-                    foreach (string destemail in toAddresses)
+                    using (MailMessage msg = new MailMessage())
                     {
-                        if (destemail.Trim().Length > 0)
+                        msg.From = new MailAddress(mailDetails.senderAddress);
+                        msg.Subject = mailDetails.subject;
+                        msg.Body = mailDetails.body;
+
+                        foreach (string destemail in toAddresses)
                         {
-                            msg.To.Add(new MailAddress(destemail.Trim()));
-                            atLeastOneEmail = true;
+                            if (destemail.Trim().Length > 0)
+                            {
+                                msg.To.Add(new MailAddress(destemail.Trim()));
+                                atLeastOneEmail = true;
+                            }
+                        }
+
+                        // Send the message
+
+                        if (atLeastOneEmail)
+                        {
+                            // The message is only sent when at least one non-blank address was added;
+                            // an all-blank list sends nothing yet still reports success.
+                            using (SmtpClient client = new SmtpClient(smtpServer, int.Parse(smtpServerPort)))
+                                client.Send(msg);
                         }
                     }
 
-                    // Send the message
-
-                    if (atLeastOneEmail)
-                    {
-                        // The message is only sent when at least one non-blank address was added;
-                        // an all-blank list sends nothing yet still reports success.
-                        SmtpClient client = new SmtpClient(smtpServer, int.Parse(smtpServerPort));
-                        client.Send(msg);
-                    }
+                    // Success is set only when building and sending the message did not fail.
+                    success = true;
                 }
                 catch
                 {
                     ZedLog.ForceLog("Error: Sending Batch Notification Email.  Is the SMTP Server & Port configured correctly?");
                 }
-
-                // Success is set once the settings are present, even if building or sending the
-                // message failed and the catch only logged it.
-                success = true;
             }
             else
             {

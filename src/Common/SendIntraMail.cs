@@ -49,15 +49,17 @@ namespace RenleRio.Common
                             SqlCmd = "Insert Into IntraMail (Mail_ID, Sender_Name, Subject, Mesg, Mesg_Create_Time) ";
                             // Single quotes are doubled so names, subjects and bodies containing
                             // apostrophes stay valid SQL literals.
-                            SqlCmd = SqlCmd + "Values ( " + iIntraMailId + ", '" + destemail.Replace("'", "''") + "', '" +
+                            // The sender is the mail's sender address, cut to the 30 characters of
+                            // Sender_Name.
+                            string sender = mailDetails.senderAddress ?? "";
+                            SqlCmd = SqlCmd + "Values ( " + iIntraMailId + ", '" + sender.Substring(0, Math.Min(sender.Length, 30)).Replace("'", "''") + "', '" +
                                 (mailDetails.subject ?? "").Replace("'", "''") + "', '" + mailDetails.body.Replace("'", "''") + "','" + datAccess.SqlDateTime(DateTime.Now) + "')";
                             dbCmd = datAccess.getPatientsCommand(SqlCmd);
                             using (dbCmd)
                                 dbCmd.ExecuteNonQuery();
 
                             SqlCmd = "Insert Into Mail_To (Mail_ID, Receiver_Name, Is_Main_Receiver, Has_Been_Read) ";
-                            // The receiver name is trimmed here but not in the IntraMail row
-                            // above.
+                            // The receiver name is trimmed.
                             SqlCmd = SqlCmd + "Values (" + iIntraMailId.ToString() + ",'" + destemail.Replace("'","''").Trim() + "','N','N')";
                             dbCmd = datAccess.getPatientsCommand(SqlCmd);
                             using (dbCmd)

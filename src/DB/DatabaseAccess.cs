@@ -1,5 +1,6 @@
 using System;
 using System.Data.Common;
+using System.Globalization;
 using System.Text;
 using System.Data.SqlClient;
 using FirebirdSql.Data.FirebirdClient;
@@ -26,12 +27,12 @@ namespace RenleRio.DB
             {
                  // For MS SQL the format gives an ISO-style text such as 20240131T14:05:00.
                  // Firebird gets month/day/year, such as 01/31/2024 14:05:00.
-                 return dateTime.ToString("yyyyMMdd\\THH:mm:ss");
+                 return dateTime.ToString("yyyyMMdd\\THH:mm:ss", CultureInfo.InvariantCulture);
             }
             //FB
             else
             {
-                return dateTime.ToString("MM/dd/yyyy HH:mm:ss");
+                return dateTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             }
         }
 
@@ -46,10 +47,10 @@ namespace RenleRio.DB
           //MS SQL
           if (ClinicalConnection is SqlConnection)
           {
-            return "'" + dateTime.Value.ToString("yyyyMMdd\\THH:mm:ss") + "'";
+            return "'" + dateTime.Value.ToString("yyyyMMdd\\THH:mm:ss", CultureInfo.InvariantCulture) + "'";
           }
           //FB
-          return "'" + dateTime.Value.ToString("MM/dd/yyyy HH:mm:ss") + "'";
+          return "'" + dateTime.Value.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "'";
 
         }
         else
@@ -196,13 +197,14 @@ namespace RenleRio.DB
 
         /// <summary>
         /// Returns the named column from the first row, or "" when there are no rows. A NULL value
-        /// throws from GetString.
+        /// throws from GetString. The command runs in the given transaction, if any.
         /// </summary>
-        public string GetStringFromClinical(string fieldName, string sql)
+        public string GetStringFromClinical(string fieldName, string sql, DbTransaction transaction = null)
         {
             string value = "";
             using (DbCommand cmd = getClinicalCommand(sql))
             {
+                cmd.Transaction = transaction;
                 ZedLog.Log(LogCategory.Information, "GetScalarDBValue cmd = " + sql);
                 using (DbDataReader rdr = cmd.ExecuteReader())
                 {
@@ -215,11 +217,12 @@ namespace RenleRio.DB
             return value;
         }
 
-        public string GetStringFromPatient(string fieldName, string sql)
+        public string GetStringFromPatient(string fieldName, string sql, DbTransaction transaction = null)
         {
             string value = "";
             using (DbCommand cmd = getPatientsCommand(sql))
             {
+                cmd.Transaction = transaction;
                 ZedLog.Log(LogCategory.Information, "GetScalarDBValue cmd = " + sql);
                 using (DbDataReader rdr = cmd.ExecuteReader())
                 {

@@ -25,8 +25,9 @@ namespace RenleRio.DB
         }
 
         /// <summary>
-        /// A null id is written as the bare keyword NULL, while a value is written unquoted.
-        /// PCEHR_UserName must not be null because Trim would throw.
+        /// A null id is written as the bare keyword NULL, while a value is written unquoted; a
+        /// blank PCEHR_UserName is written as NULL too. PCEHR_UserName must not be null because
+        /// Trim would throw.
         /// </summary>
         public static void AddOutbox(string contentId, int patientId, int? documentId, int? referralId,
             int? addressBookId, int? addressBookLocationId, int? repositoryId, string fromDoctorCode,
@@ -35,7 +36,7 @@ namespace RenleRio.DB
             string sqlInsertOutboxContent =
                string.Format(
                    "INSERT INTO OUTBOX_CONTENT (OUTBOX_CONTENT_ID, PATIENT_ID, DOCUMENT_ID, REFERRAL_ID, PRIMARY_RECIPIENT, PR_LOCATION, PCEHR_REPOSITORY_ID, FROM_DOCTOR_CODE, FROM_STAFF_CODE, FROM_CLINIC_CODE, PCEHR_UserName)" +
-                   "VALUES ('{0}', {1}, {2}, {3}, {4}, {5}, {6}, '{7}', '{8}', '{9}', '{10}')",
+                   "VALUES ('{0}', {1}, {2}, {3}, {4}, {5}, {6}, '{7}', '{8}', '{9}', {10})",
                    QuoteValue(contentId), patientId,
                    documentId.HasValue ? documentId.Value.ToString() : "NULL",
                    referralId.HasValue ? referralId.Value.ToString() : "NULL",
@@ -43,7 +44,7 @@ namespace RenleRio.DB
                    addressBookLocationId.HasValue ? addressBookLocationId.Value.ToString() : "NULL",
                    repositoryId.HasValue ? repositoryId.Value.ToString() : "NULL",
                    QuoteValue(fromDoctorCode), QuoteValue(fromStaffCode), QuoteValue(fromBranchCode),
-                   !PCEHR_UserName.Trim().Equals("") ?  QuoteValue(PCEHR_UserName) : "NULL"
+                   !PCEHR_UserName.Trim().Equals("") ?  "'" + QuoteValue(PCEHR_UserName) + "'" : "NULL"
                    );
 
             using (DatabaseAccess da = new DatabaseAccess(SessionContext.DatabaseSession))
@@ -189,9 +190,9 @@ namespace RenleRio.DB
         }
 
         /// <summary>
-        /// Matches on the address book pair when both are set, and otherwise on the repository id.
-        /// If neither is set it returns an empty string, which leaves a trailing "and" in the WHERE
-        /// clause.
+        /// Matches on the address book pair when both are set, otherwise on the repository id, and
+        /// otherwise on an address book id without a location. If none is set it returns an empty
+        /// string, which leaves a trailing "and" in the WHERE clause.
         /// </summary>
         private static string GetRecipientSQLCriteria(MessageRecipient recipient)
         {
@@ -206,6 +207,10 @@ namespace RenleRio.DB
             else if (recipient.RepositoryId != null)
             {
                 sqlPart = string.Format("(PCEHR_REPOSITORY_ID={0})", recipient.RepositoryId.Value);
+            }
+            else if (recipient.AddressBookId != null)
+            {
+                sqlPart = string.Format("(ADDRESSBOOK_ID={0}) and (ADDRESSBOOK_LOCATION_ID IS NULL)", recipient.AddressBookId.Value);
             }
             return sqlPart;
         }

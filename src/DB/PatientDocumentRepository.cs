@@ -113,11 +113,11 @@ namespace RenleRio.DB
 
                 if (documentEntyty.Equals(DocumentEntity.deDocument))
                 {
-                    // Deleted rows are skipped; with several matches only the first row read is
-                    // returned.
-                    strHealthSQL = "SELECT DOCUMENT_ID FROM CRS_PATIENT_DOCUMENT WHERE PATIENT_ID={0} and PCEHR_DOCUMENT_ID like '{1}%' and PCEHR_REPOSITORY_ID='{2}' AND DEL_DATETIME IS NULL";
+                    // Deleted rows are skipped. The stored id must equal the id as given or without
+                    // its version; with several matches only the first row read is returned.
+                    strHealthSQL = "SELECT DOCUMENT_ID FROM CRS_PATIENT_DOCUMENT WHERE PATIENT_ID={0} and PCEHR_DOCUMENT_ID in ('{1}', '{3}') and PCEHR_REPOSITORY_ID='{2}' AND DEL_DATETIME IS NULL";
 
-                    using (DbCommand dbc = dbA.getClinicalCommand(string.Format(strHealthSQL, patientId.ToString(), SqlLiteral.Escape(docId), SqlLiteral.Escape(pcehrRepositoryId))))
+                    using (DbCommand dbc = dbA.getClinicalCommand(string.Format(strHealthSQL, patientId.ToString(), SqlLiteral.Escape(docId), SqlLiteral.Escape(pcehrRepositoryId), SqlLiteral.Escape(pcehrDocumentId))))
                     {
                     using (DbDataReader dbr = dbc.ExecuteReader())
                     {
@@ -132,9 +132,9 @@ namespace RenleRio.DB
                 // Separate if rather than else, so an entity that is neither kind returns 0.
                 if (documentEntyty.Equals(DocumentEntity.deReferral))
                 {
-                    strHealthSQL = "SELECT REFERRAL_ID FROM CRS_REFERRAL WHERE PCEHR_DOCUMENT_ID like '{0}%' and PCEHR_REPOSITORY_ID='{1}' AND DEL_DATETIME IS NULL";
+                    strHealthSQL = "SELECT REFERRAL_ID FROM CRS_REFERRAL WHERE PCEHR_DOCUMENT_ID in ('{0}', '{2}') and PCEHR_REPOSITORY_ID='{1}' AND DEL_DATETIME IS NULL";
 
-                    using (DbCommand dbc = dbA.getClinicalCommand(string.Format(strHealthSQL, SqlLiteral.Escape(docId), SqlLiteral.Escape(pcehrRepositoryId))))
+                    using (DbCommand dbc = dbA.getClinicalCommand(string.Format(strHealthSQL, SqlLiteral.Escape(docId), SqlLiteral.Escape(pcehrRepositoryId), SqlLiteral.Escape(pcehrDocumentId))))
                     {
                         using (DbDataReader dbr = dbc.ExecuteReader())
                         {

@@ -27,10 +27,9 @@ namespace RenleRio.DB
                     {
                         if (drPatients.Read())
                         {
-                            // GetString throws on a NULL column, so the ?? fallback never applies
-                            // to a database NULL.
-                            patientFamilyName = (drPatients.GetString(drPatients.GetOrdinal("FAMILY_NAME")) ?? "").Trim();
-                            patientGivenName = (drPatients.GetString(drPatients.GetOrdinal("GIVEN_NAME")) ?? "").Trim();
+                            // A NULL name column gives an empty name.
+                            patientFamilyName = (drPatients.IsDBNull(drPatients.GetOrdinal("FAMILY_NAME")) ? "" : drPatients.GetString(drPatients.GetOrdinal("FAMILY_NAME"))).Trim();
+                            patientGivenName = (drPatients.IsDBNull(drPatients.GetOrdinal("GIVEN_NAME")) ? "" : drPatients.GetString(drPatients.GetOrdinal("GIVEN_NAME"))).Trim();
                             patientDOB = DatabaseAccess.GetDateTime(drPatients,"DATE_OF_BIRTH");
                      
                         }

@@ -20,8 +20,8 @@ namespace RenleRio.ELS
 
         public InteractionType[] ListInteractions(int port, string endpointUrl, string[] serviceCategories, string[] serviceInterfaces, string hpio)
         {
-            ZedLog.Log(string.Format("ELS ListInteractions Begin - Data - port={0} serviceCategories={1} serviceInterfaces={2} hpio={3}",
-                port, endpointUrl, serviceCategories.ToString(), serviceInterfaces.ToString(), hpio));
+            ZedLog.Log(string.Format("ELS ListInteractions Begin - Data - port={0} endpointUrl={1} serviceCategories={2} serviceInterfaces={3} hpio={4}",
+                port, endpointUrl, string.Join(",", serviceCategories), string.Join(",", serviceInterfaces), hpio));
 
             // Loaded lazily from the site options of the given port.
             if (tlsCert == null)
@@ -64,11 +64,11 @@ namespace RenleRio.ELS
 
         /// <summary>
         /// On a failed validation, ListInteractions is called for the same category and interface,
-        /// and its result is discarded.
+        /// its result is discarded, and an ELSException reports the failure.
         /// </summary>
         public void ValidateInteraction(int port, string endpointUrl, InteractionType validateInteraction)
         {
-            ZedLog.Log(string.Format("ELS ValidateInteraction Begin - Data - port={0} serviceCategories={1} serviceInterfaces={2} hpio={3}",
+            ZedLog.Log(string.Format("ELS ValidateInteraction Begin - Data - port={0} endpointUrl={1} serviceCategory={2} serviceInterface={3} target={4}",
                 port, endpointUrl, validateInteraction.serviceCategory, validateInteraction.serviceInterface, validateInteraction.target));
 
             if (tlsCert == null)
@@ -81,9 +81,9 @@ namespace RenleRio.ELS
             {
                 string[] serviceCategories = { validateInteraction.serviceCategory };
                 string[] serviceInterfaces = { validateInteraction.serviceInterface };
-                // The target is passed as hpio, and ListInteractions adds the HPIO qualifier
-                // again.
-                ListInteractions(port, endpointUrl, serviceCategories, serviceInterfaces, validateInteraction.target);
+                // ListInteractions adds the HPIO qualifier, so the target goes without it.
+                ListInteractions(port, endpointUrl, serviceCategories, serviceInterfaces, validateInteraction.target.Replace(HIQualifiers.HPIOQualifier, ""));
+                throw new ELSException("ELS interaction " + validateInteraction.serviceCategory + " " + validateInteraction.serviceInterface + " of " + validateInteraction.target + " is not valid");
             }
 
             ZedLog.Log(string.Format("ELS ValidateInteraction End"));

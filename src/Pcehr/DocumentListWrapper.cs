@@ -61,7 +61,6 @@ namespace RenleRio.Pcehr
 
             GetDocumentListClient pGetDocumentListClient = new GetDocumentListClient(new Uri(PcehrVO.GetDocumentListURL()), pAccessCertificate, pAccessCertificate);
             RemoteCertificateValidationCallback handler = new RemoteCertificateValidationCallback(PcehrCommon.ValidateServiceCertificate);
-            System.Net.ServicePointManager.ServerCertificateValidationCallback += handler;
 
          
             List<DocumentStatus> lDocumentStatus = new List<DocumentStatus>();
@@ -130,6 +129,8 @@ namespace RenleRio.Pcehr
 
             AdhocQueryRequest pAdhocQueryRequest = pAdhocQueryBuilder.BuildRequest();
 
+            // Added once the request is built, so a criterion that fails to parse leaves no callback behind.
+            System.Net.ServicePointManager.ServerCertificateValidationCallback += handler;
             try
             {
                 // Log Request XML File

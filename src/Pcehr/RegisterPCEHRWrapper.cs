@@ -318,24 +318,26 @@ namespace RenleRio.Pcehr
             // remain attached after this call, and every exit path must pass through that finally.
             System.Net.ServicePointManager.ServerCertificateValidationCallback += vc;
 
-            registerPCEHR requestData = new registerPCEHR();
-
-            // Order matters: addAssertions creates request.assertions, which the next three calls
-            // fill in.
-            addAssertions(requestData, assistedRegistrationVO);
-            setIdentity(requestData, assistedRegistrationVO, attachment);
-            setCorrespondence(requestData, assistedRegistrationVO);
-            setRepresentativeDeclaration(requestData, assistedRegistrationVO);
-
-            // Patient demographics are sent only when there is no patient IHI. Otherwise the IHI
-            // set on pcehrVO identifies the patient.
-            if (assistedRegistrationVO.PatIHI.Trim().Equals(""))
-            {
-                setIndividualDemographics(requestData, assistedRegistrationVO);
-            }
-
             try
             {
+                // Building the request is inside the try, so a bad attachment or Medicare value
+                // also marks the registration failed and removes the callback.
+                registerPCEHR requestData = new registerPCEHR();
+
+                // Order matters: addAssertions creates request.assertions, which the next three calls
+                // fill in.
+                addAssertions(requestData, assistedRegistrationVO);
+                setIdentity(requestData, assistedRegistrationVO, attachment);
+                setCorrespondence(requestData, assistedRegistrationVO);
+                setRepresentativeDeclaration(requestData, assistedRegistrationVO);
+
+                // Patient demographics are sent only when there is no patient IHI. Otherwise the IHI
+                // set on pcehrVO identifies the patient.
+                if (assistedRegistrationVO.PatIHI.Trim().Equals(""))
+                {
+                    setIndividualDemographics(requestData, assistedRegistrationVO);
+                }
+
                 registerPCEHRResponse response = registerPCEHRClient.RegisterPCEHR(commonHeader, requestData);
                 PcehrCommon.logSoap(registerPCEHRClient.SoapMessages, "RegisterPCEHR", false);
                 // IVC details are removed from the logged XML so the verification code is not

@@ -1,10 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Globalization;
 using System.ServiceModel;
 using System.Text;
 using System.Xml;
+using FirebirdSql.Data.FirebirdClient;
 using Nehta.ELSv2010;
 using Nehta.VendorLibrary.CDAPackage;
 using Nehta.VendorLibrary.Common;
@@ -358,15 +360,24 @@ namespace RenleRio.WebService
             {
                 using (RenleRio.DB.DatabaseAccess databaseAccess = new RenleRio.DB.DatabaseAccess(serverPort))
                 {
-                    if (useClinical)
-                        return databaseAccess.GetStringFromClinical(field, sql);
-                    else
-                        return databaseAccess.GetStringFromPatient(field, sql);
+                    // The caller's text runs in a transaction that is never committed (read-only on
+                    // Firebird), so it can read the database but not change it.
+                    DbConnection connection = useClinical ? databaseAccess.ClinicalConnection : databaseAccess.PatientConnection;
+                    using (DbTransaction readOnly = connection is FbConnection fbConnection
+                               ? fbConnection.BeginTransaction(new FbTransactionOptions { TransactionBehavior = FbTransactionBehavior.Read | FbTransactionBehavior.ReadCommitted | FbTransactionBehavior.RecVersion })
+                               : connection.BeginTransaction())
+                    {
+                        if (useClinical)
+                            return databaseAccess.GetStringFromClinical(field, sql, readOnly);
+                        else
+                            return databaseAccess.GetStringFromPatient(field, sql, readOnly);
+                    }
                 }
             }
             catch (Exception e)
             {
-                return "Exception!\n" + e + "\n";
+                // Only the message goes back to the caller, not the stack trace.
+                return "Exception!\n" + e.Message + "\n";
             }
         }
 

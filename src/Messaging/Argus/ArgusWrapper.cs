@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
@@ -77,14 +78,33 @@ namespace RenleRio.Messaging.Argus
             catch (EndpointNotFoundException ee)
             {
                 // Only EndpointNotFoundException is translated here. Other failures, including a
-                // null return from initialise, escape unwrapped.
+                // null return from initialise, escape unwrapped; either way the client is aborted.
+                ((ICommunicationObject)_argus).Abort();
                 throw new ArgusConnectionFailureException(string.Format("Could not connect to Argus at {0}\n", uri), ee);
+            }
+            catch
+            {
+                ((ICommunicationObject)_argus).Abort();
+                throw;
             }
         }
 
+        /// <summary>
+        /// Disconnects, then closes the client's channel, or aborts it when the disconnect fails.
+        /// </summary>
         public void Dispose()
         {
-            Disconnect();
+            var channel = _argus as ICommunicationObject;
+            try
+            {
+                Disconnect();
+                if (channel != null) channel.Close();
+            }
+            catch
+            {
+                if (channel != null) channel.Abort();
+                throw;
+            }
         }
 
         /// <summary>
@@ -421,25 +441,25 @@ namespace RenleRio.Messaging.Argus
                 GetAddress(senderAddressBookId);
 
             ArgusMessageIdentifier result = null;
+            ArgusError error = null;
             var r = _argus.queueHL7Document(new queueHL7DocumentRequest(new queueHL7DocumentRequestBody(_sessionId, recipientAddressBookId, recipientServiceCategory, senderAddressBookId, Encoding.UTF8.GetBytes(attachment), null)));
      
             // The finally block makes sure every unparsable reply throws. When neither an
             // identifier nor an error can be parsed, the generic "can't parse" exception is
-            // raised. Note that an exception thrown in finally replaces the error-description
-            // exception thrown in try.
+            // raised; a parsed error keeps its own error-description exception.
             try
             {
                 result = ArgusMessageIdentifier.TryParseArgusMessageIdentifier(r.Body.@return);
                 if (result == null)
                 {
-                    var error = ArgusError.TryParseArgusError(r.Body.@return);
+                    error = ArgusError.TryParseArgusError(r.Body.@return);
                     if (error != null)
                         throw new ArgusSendException("Error sending HL7 via ArgusSMD - " + error.Description);
                 }
             }
             finally
             {
-                if (result == null)
+                if (result == null && error == null)
                     throw new ArgusSendException("Error sending HL7 via Argus SMD - can't parse response " + r.Body.@return);
             }
             return result;
@@ -457,8 +477,8 @@ namespace RenleRio.Messaging.Argus
 
             var request = new queueCDAPackageRequest { Body = new queueCDAPackageRequestBody(
                 _sessionId, 
-                patientTitle, patientFirstName, patientLastName, patientDob.ToString("dd/MM/yyyy"), 
-                packageDocumentId, packageDocumentType, packageSegmentLabels, packageReportDate.HasValue ? packageReportDate.Value.ToString("dd/MM/yyyy") : "",
+                patientTitle, patientFirstName, patientLastName, patientDob.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), 
+                packageDocumentId, packageDocumentType, packageSegmentLabels, packageReportDate.HasValue ? packageReportDate.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) : "",
                 wrapCdaPackageInHl7, 
                 documentCdaPackage, 
                 recipientAddressBookId, recipientOrganisationName, 
@@ -470,19 +490,20 @@ namespace RenleRio.Messaging.Argus
             var r =  _argus.queueCDAPackage(request);
 
             ArgusMessageIdentifier result = null;
+            ArgusError error = null;
             try
             {
                 result = ArgusMessageIdentifier.TryParseArgusMessageIdentifier(r.Body.@return);
                 if (result == null)
                 {
-                    var error = ArgusError.TryParseArgusError(r.Body.@return);
+                    error = ArgusError.TryParseArgusError(r.Body.@return);
                     if (error != null)
                         throw new ArgusSendException("Error sending CDA via ArgusSMD - " + error.Description);
                 }
             }
             finally
             {
-                if (result == null)
+                if (result == null && error == null)
                     throw new ArgusSendException("Error sending CDA via Argus SMD - can't parse response " + r.Body.@return);
             }
             return result;
@@ -578,7 +599,7 @@ namespace RenleRio.Messaging.Argus
                 throw new ArgusAddressNotFoundException("HPI-O " + hpiO + " does not have ELS interactions");
             }
 
-            // An empty serviceCategory skips the check and returns null, not the organisation key.
+            // An empty serviceCategory skips the check and returns the organisation key.
             if (!string.IsNullOrEmpty(serviceCategory))
             {
                 foreach (var id in organisation.Ids)
@@ -603,6 +624,10 @@ namespace RenleRio.Messaging.Argus
                 {
                     throw new ArgusAddressNotFoundException("HPI-O " + hpiO + " does not support ServiceCategory '" + serviceCategory + "'");
                 }
+            }
+            else
+            {
+                addressId = organisation.ServiceForeignKey;
             }
 
             return addressId;

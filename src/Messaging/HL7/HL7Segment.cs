@@ -379,12 +379,12 @@ namespace RenleRio.Messaging.HL7
                 if (dateTime.Length < offsetIndex + 6)
                     dateTime = dateTime.Insert(offsetIndex + 4, "0");
 
-                // Up to four digits after a '.' are removed, then the '.' itself, so a
-                // fractional-seconds value parses with the whole-second formats.
+                // Up to four digits after a '.' are removed, stopping at the offset's sign, then the
+                // '.' itself, so a fractional-seconds value parses with the whole-second formats.
                 for (int fract = 0; fract < 4; fract++)
                 {
                     offsetIndex = dateTime.IndexOf('.');
-                    if (offsetIndex > 0 && !dateTime.Substring(offsetIndex, 1).Equals("+") && !dateTime.Substring(offsetIndex, 1).Equals("-"))
+                    if (offsetIndex > 0 && !dateTime.Substring(offsetIndex + 1, 1).Equals("+") && !dateTime.Substring(offsetIndex + 1, 1).Equals("-"))
                         dateTime = dateTime.Remove(offsetIndex + 1, 1);
                 }
 
@@ -399,7 +399,10 @@ namespace RenleRio.Messaging.HL7
             }
             else
             {
-                // assume local time
+                // assume local time; fractional seconds are dropped
+                offsetIndex = dateTime.IndexOf('.');
+                if (offsetIndex > 0)
+                    dateTime = dateTime.Substring(0, offsetIndex);
                 if (DateTime.TryParseExact(dateTime, _allowedDateFormats, null, DateTimeStyles.AssumeLocal, out result))
                     value = result;
 
@@ -424,9 +427,8 @@ namespace RenleRio.Messaging.HL7
 
                 var offset = (DateTimeOffset) dateTime.Value;
 
-                // Hours and minutes are formatted separately, so an offset of -3:30 gives "-03-30"
-                // because both parts are negative.
-                return dateTime.Value.ToString("yyyyMMddHHmmss") + offset.Offset.Hours.ToString("+00") + offset.Offset.Minutes.ToString("00");
+                // The offset is written as a sign and then hhmm, so an offset of -3:30 gives "-0330".
+                return dateTime.Value.ToString("yyyyMMddHHmmss") + (offset.Offset < TimeSpan.Zero ? "-" : "+") + offset.Offset.Duration().ToString("hhmm");
                 
             }
             

@@ -188,9 +188,8 @@ namespace RenleRio.Messaging.HL7
         /// </summary>
         private string GetPhoneNumber(string useCode, string equipmentType)
         {
-            // The scan starts at repeat 1 and stops before the repeat count, so it never reaches
-            // the last repeat. The exact index range depends on how GetFieldRepeatCount counts.
-            for (int i = 1; i < GetFieldRepeatCount(13); i++)
+            // The scan runs over repeats 1 to the repeat count (repeats are 1-based).
+            for (int i = 1; i <= GetFieldRepeatCount(13); i++)
                 if (GetField(13, i, 2).Equals(useCode, StringComparison.OrdinalIgnoreCase) &&
                     GetField(13, i, 3).Equals(equipmentType, StringComparison.OrdinalIgnoreCase))
                     return useCode.Equals("NET", StringComparison.OrdinalIgnoreCase) && equipmentType.Equals("Internet", StringComparison.OrdinalIgnoreCase) ? GetField(13, i, 4) : GetField(13, i, 1);
@@ -219,7 +218,7 @@ namespace RenleRio.Messaging.HL7
                 }
                 else
                 {
-                    for (int i = 1; i < GetFieldRepeatCount(13); i++)
+                    for (int i = 1; i <= GetFieldRepeatCount(13); i++)
                         if (GetField(13, i, 2).Equals(useCode, StringComparison.OrdinalIgnoreCase) &&
                             GetField(13, i, 3).Equals(equipmentType, StringComparison.OrdinalIgnoreCase))
                         {

@@ -153,9 +153,9 @@ namespace RenleRio.Messaging.HL7
             set
             {
                 string pNum = value;
-                // A null value passes this check, but an empty string is ignored. An existing
-                // provider-number repeat is overwritten, so there is at most one.
-                if (pNum != string.Empty)
+                // A null or empty value is ignored. An existing provider-number repeat is
+                // overwritten, so there is at most one.
+                if (!string.IsNullOrEmpty(pNum))
                 {
                     int? freeSlot = FindProviderNumberSlot();
                     if (freeSlot == null)
@@ -196,8 +196,8 @@ namespace RenleRio.Messaging.HL7
             {
                 string hpiI = value;
                 // The setter reuses the matching repeat when there is one, otherwise the next free
-                // repeat. An empty string leaves field 7 unchanged.
-                if (hpiI != string.Empty)
+                // repeat. A null or empty value leaves field 7 unchanged.
+                if (!string.IsNullOrEmpty(hpiI))
                 {
                     int? freeSlot = FindHpiISlot();
                     if (freeSlot == null)

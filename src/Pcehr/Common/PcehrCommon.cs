@@ -126,9 +126,9 @@ namespace RenleRio.Pcehr.Common
             sqlAccess.Parameters.Add(clinicCodeParameter);
             using (var dbReader = sqlAccess.ExecuteReader())
             {
-              // A clinic with no row, or with an empty certificate id, falls back to the site
-              // certificate. A NULL column value throws from GetString instead of falling back.
-              if (dbReader.Read() && !string.IsNullOrEmpty(dbReader.GetString(dbReader.GetOrdinal("CLINIC_CERTIFICATE_ID"))))
+              // A clinic with no row, or with a NULL or empty certificate id, falls back to the site
+              // certificate.
+              if (dbReader.Read() && !dbReader.IsDBNull(dbReader.GetOrdinal("CLINIC_CERTIFICATE_ID")) && !string.IsNullOrEmpty(dbReader.GetString(dbReader.GetOrdinal("CLINIC_CERTIFICATE_ID"))))
               {
                 pcehrVO.SertificateId = dbReader.GetString(dbReader.GetOrdinal("CLINIC_CERTIFICATE_ID"));
               }

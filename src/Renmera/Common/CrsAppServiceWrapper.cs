@@ -67,8 +67,17 @@ namespace Renmera.Common
             byte[] data = new byte[0];
 
             // A failed call or a null payload raises an exception carrying the server's reply XML
-            // as its message.
-            if ((!client.GetBlob(LoadFromXml, out outXml, out data)) || (data == null))
+            // as its message. The client is closed after its one call.
+            bool got;
+            try
+            {
+                got = client.GetBlob(LoadFromXml, out outXml, out data);
+            }
+            finally
+            {
+                CloseClient(client);
+            }
+            if ((!got) || (data == null))
                 throw new Exception(outXml);
             else
             {
@@ -98,17 +107,24 @@ namespace Renmera.Common
             byte[] data = new byte[0];
             List<byte> dataList = new List<byte>();
             BinaryFileClient client = NewClient(serverPort);
-            do
+            try
             {
-                string LoadFromXml = string.Format("<GET_FILE_BLOB><PATIENT_ID>{0}</PATIENT_ID><TABLE>{1}</TABLE><FIELD>{2}</FIELD><KEY>{3}</KEY><LOADFROM>{4}</LOADFROM></GET_FILE_BLOB>",
-                    patientId, tableName, fieldName, documentId, loadFrom);
+                do
+                {
+                    string LoadFromXml = string.Format("<GET_FILE_BLOB><PATIENT_ID>{0}</PATIENT_ID><TABLE>{1}</TABLE><FIELD>{2}</FIELD><KEY>{3}</KEY><LOADFROM>{4}</LOADFROM></GET_FILE_BLOB>",
+                        patientId, tableName, fieldName, documentId, loadFrom);
 
-                if ((!client.GetBlob(LoadFromXml, out outXml, out data)) || (data == null))
-                    throw new RenmeraException(outXml);
+                    if ((!client.GetBlob(LoadFromXml, out outXml, out data)) || (data == null))
+                        throw new RenmeraException(outXml);
 
-                dataList.AddRange(data);
-                ExtractResultInfo(outXml, out loadFrom, out dataSize);
-            } while ((loadFrom < dataSize));
+                    dataList.AddRange(data);
+                    ExtractResultInfo(outXml, out loadFrom, out dataSize);
+                } while ((loadFrom < dataSize));
+            }
+            finally
+            {
+                CloseClient(client);
+            }
 
             buffer = dataList.ToArray();
             return buffer;
@@ -138,19 +154,29 @@ namespace Renmera.Common
             int dataSizeStart = ResultInfoXML.IndexOf(DATASIZETSTART, 0);
             int dataSizeEnd = ResultInfoXML.IndexOf(DATASIZEEND, 0);
 
-            // The product of the two positions is non-zero when both tags are found past the
-            // start, since a missing tag gives -1. A tag found at position 0 is skipped.
-            if ((dataSizeStart * dataSizeEnd) != 0)
+            // A value is read only when both of its tags are found; a missing tag gives -1.
+            if (dataSizeStart >= 0 && dataSizeEnd >= 0)
             {
                 string keyValue = ResultInfoXML.Substring(dataSizeStart + DATASIZETSTART.Length, dataSizeEnd - dataSizeStart - DATASIZETSTART.Length);
                 if (!keyValue.Trim().Equals("")) dataSize = int.Parse(keyValue);
             }
 
-            if ((loadFromStart * loadFromEnd) != 0)
+            if (loadFromStart >= 0 && loadFromEnd >= 0)
             {
                 string keyValue = ResultInfoXML.Substring(loadFromStart + LOADFROMSTART.Length, loadFromEnd - loadFromStart - LOADFROMSTART.Length);
                 if (!keyValue.Trim().Equals("")) loadPosition = int.Parse(keyValue);
             }
+        }
+
+        /// <summary>
+        /// Closes the client's channel, or aborts it when the channel has faulted.
+        /// </summary>
+        private static void CloseClient(BinaryFileClient client)
+        {
+            if (client.State == CommunicationState.Faulted)
+                client.Abort();
+            else
+                client.Close();
         }
 
         private static BinaryFileClient NewClient(int port)

@@ -787,10 +787,10 @@ namespace RenleRio.WebService.DB
                             // unset.
                             if (onsetDate.Date != new DateTime(1899, 12, 30).Date)
                             {
-                                // Unlike the event-summary variant, this always uses day precision
-                                // and ignores ONSET_PRECISION beyond the range check.
+                                // The onset keeps the precision it was recorded with (day, month or
+                                // year), as in the event-summary variant.
                                 foundItem.DateOfOnset = new ISO8601DateTime(reader.GetDateTime(reader.GetOrdinal("ONSET_DATE")).Date,
-                                                                            ISO8601DateTime.Precision.Day,
+                                                                            (ISO8601DateTime.Precision)NehtaPrecision.GetValue((reader.GetInt16(reader.GetOrdinal("ONSET_PRECISION")))),
                                                                             TimeZoneInfo.Local.GetUtcOffset(reader.GetDateTime(reader.GetOrdinal("ONSET_DATE")).Date));
                             }
                         }

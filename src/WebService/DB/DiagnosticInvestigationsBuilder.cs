@@ -201,15 +201,15 @@ namespace RenleRio.WebService.DB
                 }
                 // The length of the HL7 date string sets the precision. Eight characters or fewer
                 // (for example 20240131) gives day precision, and anything longer (for example
-                // 20240131143000) gives seconds. An empty ReportDate leaves reportdatetime null,
-                // and the cast below then throws.
-                if (rx.ReportDate.Length <= 8)
+                // 20240131143000) gives seconds. An empty or unreadable ReportDate leaves the result
+                // without a date.
+                if (reportdatetime.HasValue && rx.ReportDate.Length <= 8)
                 {
                     // The UTC offset comes from the server's local time zone for that date, so
                     // daylight saving follows the local rules.
                     _ExaminationResult.ResultDateTime = new ISO8601DateTime((DateTime)reportdatetime, ISO8601DateTime.Precision.Day, TimeZoneInfo.Local.GetUtcOffset((DateTime)reportdatetime) );
                 }
-                else
+                else if (reportdatetime.HasValue)
                 {
                     //If the report contains a time, use seconds precision.
                     _ExaminationResult.ResultDateTime = new ISO8601DateTime((DateTime)reportdatetime, ISO8601DateTime.Precision.Second, TimeZoneInfo.Local.GetUtcOffset((DateTime)reportdatetime)   );
@@ -237,11 +237,9 @@ namespace RenleRio.WebService.DB
             }
             //Need to decode HTML characters
             Regex ex = new Regex("&nbsp;", RegexOptions.IgnoreCase);
-            // &amp; is decoded after &nbsp;, so text such as &amp;nbsp; becomes the literal
-            // "&nbsp;" and is not decoded twice.
+            // &amp; is decoded last, so text such as &amp;nbsp; or &amp;lt; becomes the literal
+            // "&nbsp;" or "&lt;" and is not decoded twice.
             HTML = ex.Replace(HTML, " ");
-            ex = new Regex("&amp;", RegexOptions.IgnoreCase);
-            HTML = ex.Replace(HTML, "&");
             ex = new Regex("&gt;", RegexOptions.IgnoreCase);
             HTML = ex.Replace(HTML, ">");
             ex = new Regex("&lt;", RegexOptions.IgnoreCase);
@@ -262,6 +260,8 @@ namespace RenleRio.WebService.DB
             HTML = HTML.Replace("&#125;", "}");
             HTML = HTML.Replace("&#91;", "[");
             HTML = HTML.Replace("&#93;", "]");
+            ex = new Regex("&amp;", RegexOptions.IgnoreCase);
+            HTML = ex.Replace(HTML, "&");
 
             // The pattern matches <BR>, <br/>, <BR /> and similar forms, in any case.
             var split = Regex.Split(HTML, @"<BR(\s+)?\/?>",RegexOptions.IgnoreCase);
@@ -274,10 +274,10 @@ namespace RenleRio.WebService.DB
                 // and the segment is written without a style.
                 if (Part.IndexOf("</font></b>", StringComparison.CurrentCultureIgnoreCase) > 0)
                 {//Look out for badly formed Bold and red text
-                    Part = Part.Replace("</font></b>", "");
+                    Part = Regex.Replace(Part, "</font></b>", "", RegexOptions.IgnoreCase);
                     // Only this exact opening tag is stripped; any other bold or font markup stays
                     // in the text.
-                    Part = Part.Replace("<b><font color=#FF0000>", "");
+                    Part = Regex.Replace(Part, "<b><font color=#FF0000>", "", RegexOptions.IgnoreCase);
                     strucDocContentlist.Add(
                         new StrucDocContent()
                         {
@@ -287,10 +287,10 @@ namespace RenleRio.WebService.DB
                             });
                 }else if (Part.IndexOf("</FONT>", StringComparison.CurrentCultureIgnoreCase) > 0)
                 {//Look out for Red text
-                    Part = Part.Replace("</FONT>", "");
+                    Part = Regex.Replace(Part, "</FONT>", "", RegexOptions.IgnoreCase);
                     // This removes the opening tag together with the asterisk that follows it, so
                     // the red-marked value loses its asterisk prefix.
-                    Part = Part.Replace("<FONT COLOR=\"#FF0000\">*", "");
+                    Part = Regex.Replace(Part, Regex.Escape("<FONT COLOR=\"#FF0000\">*"), "", RegexOptions.IgnoreCase);
                     strucDocContentlist.Add(
                         new StrucDocContent()
                         {
@@ -376,11 +376,11 @@ namespace RenleRio.WebService.DB
                 {
                     reportdatetime = HL7Segment.ConvertHL7DateTimeToDateTime(rx.ReportDate);
                 }
-                if (rx.ReportDate.Length <= 8)
+                if (reportdatetime.HasValue && rx.ReportDate.Length <= 8)
                 {
                     _PathologyTestResult.ObservationDateTime = new ISO8601DateTime((DateTime)reportdatetime, ISO8601DateTime.Precision.Day, TimeZoneInfo.Local.GetUtcOffset((DateTime)reportdatetime));
                 }
-                else
+                else if (reportdatetime.HasValue)
                 {
                     //If the report contains a time, use seconds precision.
                     _PathologyTestResult.ObservationDateTime = new ISO8601DateTime((DateTime)reportdatetime, ISO8601DateTime.Precision.Second, TimeZoneInfo.Local.GetUtcOffset((DateTime)reportdatetime));
@@ -513,7 +513,7 @@ namespace RenleRio.WebService.DB
                 var rx = DiagParams[r]; //Only one report within
                 DiagnosticAttachmentType attachmentType = Renmera.Common.Utils.NumToEnum<DiagnosticAttachmentType>(rx.AttachmentType);
                 // The status line is appended before conversion, so CustomNarrative is never null
-                // here, even for an empty report.
+                // here, even for an empty report; the PDF check below looks at the report text itself.
                 _OtherTestResult.CustomNarrative = HTML2Narrative(rx.NarativeCDA+"<BR>Report status: "+ GetHL7Result( rx.ReportStatus).ToString());
                 DateTime? reportdatetime = null;
                 if (!rx.ReportDate.Equals(""))
@@ -521,16 +521,17 @@ namespace RenleRio.WebService.DB
                     reportdatetime = HL7Segment.ConvertHL7DateTimeToDateTime(rx.ReportDate);
                 }
                 // Six characters or fewer (for example 202401) gives month precision. Eight gives
-                // day precision, and anything longer gives seconds.
-                if (rx.ReportDate.Length <= 6)
+                // day precision, and anything longer gives seconds. Without a readable date the
+                // report date stays unset.
+                if (reportdatetime.HasValue && rx.ReportDate.Length <= 6)
                 {//Year Month
                     _OtherTestResult.ReportDate = new ISO8601DateTime((DateTime)reportdatetime, ISO8601DateTime.Precision.Month, TimeZoneInfo.Local.GetUtcOffset((DateTime)reportdatetime) );
                 }
-                else if (rx.ReportDate.Length <= 8)
+                else if (reportdatetime.HasValue && rx.ReportDate.Length <= 8)
                 {
                     _OtherTestResult.ReportDate = new ISO8601DateTime((DateTime)reportdatetime, ISO8601DateTime.Precision.Day, TimeZoneInfo.Local.GetUtcOffset((DateTime)reportdatetime)); 
                 }
-                else
+                else if (reportdatetime.HasValue)
                 {
                     //If the report contains a time, use seconds precision.
                     _OtherTestResult.ReportDate = new ISO8601DateTime((DateTime)reportdatetime, ISO8601DateTime.Precision.Second, TimeZoneInfo.Local.GetUtcOffset((DateTime)reportdatetime));
@@ -558,7 +559,7 @@ namespace RenleRio.WebService.DB
                     default:
                         throw new Exception("Unkown model type for Diagnostic Investigations");
                 }
-                if (_OtherTestResult.CustomNarrative == null && attachmentType.Equals(DiagnosticAttachmentType.Pdf) && !rx.ReportFileName.Trim().Equals(""))
+                if (string.IsNullOrWhiteSpace(rx.NarativeCDA) && attachmentType.Equals(DiagnosticAttachmentType.Pdf) && !rx.ReportFileName.Trim().Equals(""))
                 {
                     _ExternalData.ExternalDataMediaType = Nehta.VendorLibrary.CDA.Generator.Enums.MediaType.Pdf;
                     var binaryData = Convert.FromBase64String(rx.Attachment);

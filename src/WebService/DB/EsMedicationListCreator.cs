@@ -61,14 +61,14 @@ namespace RenleRio.WebService.DB
 
             // Directions fall back from the full directions text to the dosage text, and then to a
             // NotApplicable null flavour. The field is required, so it is always set.
-            string directions = (reader.GetString(reader.GetOrdinal("DIRECTIONS_FULL_TEXT")) ?? "").Trim();
+            string directions = (reader.IsDBNull(reader.GetOrdinal("DIRECTIONS_FULL_TEXT")) ? "" : reader.GetString(reader.GetOrdinal("DIRECTIONS_FULL_TEXT"))).Trim();
             if (!String.IsNullOrEmpty(directions))
             {
                 medicationItem.Directions = Nehta.VendorLibrary.CDA.Common.BaseCDAModel.CreateStructuredText(directions);   //REQUIRED
             }
             else
             {
-                string dosage = (reader.GetString(reader.GetOrdinal("DOSAGE_FULL_TEXT")) ?? "").Trim();
+                string dosage = (reader.IsDBNull(reader.GetOrdinal("DOSAGE_FULL_TEXT")) ? "" : reader.GetString(reader.GetOrdinal("DOSAGE_FULL_TEXT"))).Trim();
 
                 if (!String.IsNullOrEmpty(dosage))
                     medicationItem.Directions = Nehta.VendorLibrary.CDA.Common.BaseCDAModel.CreateStructuredText(dosage);   //REQUIRED
@@ -78,10 +78,11 @@ namespace RenleRio.WebService.DB
                 }
             }
 
-            string linkAmtNode = (reader.GetString(reader.GetOrdinal("LINK_AMT_NODE")) ?? "").Trim();
+            string linkAmtNode = (reader.IsDBNull(reader.GetOrdinal("LINK_AMT_NODE")) ? "" : reader.GetString(reader.GetOrdinal("LINK_AMT_NODE"))).Trim();
 
             //Important! Convert NAFI code system version (just a decimal) to an URL
             string urlCodeSystemVersion = "http://snomed.info/sct/32506021000036107/version/";
+            string nafiCodeSystemVersion = "";
 
             // With no AMT link, the brand name is used as both the original text and the display
             // name, with no code.
@@ -98,7 +99,8 @@ namespace RenleRio.WebService.DB
                     amt.LoadXml(linkAmtNode);
 
                     //Important! Convert NAFI code system version to an URL
-                    urlCodeSystemVersion += getXPathValue(amt, "/code/@codeSystemVersion");
+                    nafiCodeSystemVersion = getXPathValue(amt, "/code/@codeSystemVersion");
+                    urlCodeSystemVersion += nafiCodeSystemVersion;
 
 
                     List<ICodableTranslation> medicineTranslations = new List<ICodableTranslation>()
@@ -113,7 +115,7 @@ namespace RenleRio.WebService.DB
 
                     medicationItem.Medicine = Nehta.VendorLibrary.CDA.Common.BaseCDAModel.CreateMedicine(getXPathValue(amt, "/code/@code"),
                                                                                                     Nehta.VendorLibrary.CDA.Generator.Enums.CodingSystem.SnomedCT,
-                                                                                                    getXPathValue(amt, "/code/@codeSystemVersion"),
+                                                                                                    urlCodeSystemVersion,
                                                                                                     getXPathValue(amt, "/code/@displayName"),
                                                                                                     reader.GetString(reader.GetOrdinal("SHORT_DESC")).Trim().Trim('\0'),
                                                                                                     medicineTranslations);
@@ -148,7 +150,7 @@ namespace RenleRio.WebService.DB
 
 
                 //Set codesystemversion if not empty in the NAFI table.
-                if (!String.IsNullOrEmpty(urlCodeSystemVersion))
+                if (!String.IsNullOrEmpty(nafiCodeSystemVersion))
                 {
                     medicationItem.ChangeType.CodeSystemVersion = urlCodeSystemVersion;
                     medicationItem.ChangeStatus.CodeSystemVersion = urlCodeSystemVersion;

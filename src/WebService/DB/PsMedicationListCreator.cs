@@ -47,14 +47,14 @@ namespace RenleRio.WebService.DB
                 respItem.MedicationItem.Comment = reader.GetString(reader.GetOrdinal("NOTES")).Trim().Trim('\0');
             }
 
-            string directions = (reader.GetString(reader.GetOrdinal("DIRECTIONS_FULL_TEXT")) ?? "").Trim();
+            string directions = (reader.IsDBNull(reader.GetOrdinal("DIRECTIONS_FULL_TEXT")) ? "" : reader.GetString(reader.GetOrdinal("DIRECTIONS_FULL_TEXT"))).Trim();
             if (!String.IsNullOrEmpty(directions))
             {
                 respItem.MedicationItem.Directions = Nehta.VendorLibrary.CDA.Common.BaseCDAModel.CreateStructuredText(directions);   //REQUIRED
             }
             else
             {
-                string dosage = (reader.GetString(reader.GetOrdinal("DOSAGE_FULL_TEXT")) ?? "").Trim();
+                string dosage = (reader.IsDBNull(reader.GetOrdinal("DOSAGE_FULL_TEXT")) ? "" : reader.GetString(reader.GetOrdinal("DOSAGE_FULL_TEXT"))).Trim();
 
                 if (!String.IsNullOrEmpty(dosage))
                     respItem.MedicationItem.Directions = Nehta.VendorLibrary.CDA.Common.BaseCDAModel.CreateStructuredText(dosage);   //REQUIRED
@@ -64,7 +64,7 @@ namespace RenleRio.WebService.DB
                 }
             }
 
-            string linkAmtNode = (reader.GetString(reader.GetOrdinal("LINK_AMT_NODE")) ?? "").Trim();
+            string linkAmtNode = (reader.IsDBNull(reader.GetOrdinal("LINK_AMT_NODE")) ? "" : reader.GetString(reader.GetOrdinal("LINK_AMT_NODE"))).Trim();
 
             //Important! Convert NAFI code system version (just a decimal) to an URL
             string urlCodeSystemVersion = "http://snomed.info/sct/32506021000036107/version/";
@@ -97,7 +97,7 @@ namespace RenleRio.WebService.DB
 
                     respItem.MedicationItem.Medicine = Nehta.VendorLibrary.CDA.Common.BaseCDAModel.CreateMedicine(getXPathValue(amt, "/code/@code"),
                                                                                                     Nehta.VendorLibrary.CDA.Generator.Enums.CodingSystem.SnomedCT,
-                                                                                                    getXPathValue(amt, "/code/@codeSystemVersion"),
+                                                                                                    urlCodeSystemVersion,
                                                                                                     getXPathValue(amt, "/code/@displayName"),
                                                                                                     reader.GetString(reader.GetOrdinal("SHORT_DESC")).Trim().Trim('\0'),
                                                                                                     medicineTranslations);

@@ -47,14 +47,14 @@ namespace RenleRio.WebService.DB
 
             // Full directions text wins over dosage text; if both are blank, the NotApplicable
             // null flavour is used.
-            string directions = (reader.GetString(reader.GetOrdinal("DIRECTIONS_FULL_TEXT")) ?? "").Trim();
+            string directions = (reader.IsDBNull(reader.GetOrdinal("DIRECTIONS_FULL_TEXT")) ? "" : reader.GetString(reader.GetOrdinal("DIRECTIONS_FULL_TEXT"))).Trim();
             if (!String.IsNullOrEmpty(directions))
             {
                 medication.Directions = BaseCDAModel.CreateStructuredText(directions);
             }
             else
             {
-                string dosage = (reader.GetString(reader.GetOrdinal("DOSAGE_FULL_TEXT")) ?? "").Trim();
+                string dosage = (reader.IsDBNull(reader.GetOrdinal("DOSAGE_FULL_TEXT")) ? "" : reader.GetString(reader.GetOrdinal("DOSAGE_FULL_TEXT"))).Trim();
                 if (!String.IsNullOrEmpty(dosage))
                     medication.Directions = BaseCDAModel.CreateStructuredText(dosage);
                 else
@@ -63,7 +63,7 @@ namespace RenleRio.WebService.DB
 
             // LINK_AMT_NODE holds a stored code element as XML text; when it is empty the medicine
             // is sent as uncoded text.
-            string nodeAmt = (reader.GetString(reader.GetOrdinal("LINK_AMT_NODE")) ?? "").Trim();
+            string nodeAmt = (reader.IsDBNull(reader.GetOrdinal("LINK_AMT_NODE")) ? "" : reader.GetString(reader.GetOrdinal("LINK_AMT_NODE"))).Trim();
 
             if (String.IsNullOrEmpty(nodeAmt))
             {

@@ -1,4 +1,4 @@
-// Message contracts of ArgusWebServiceAPI that the fragments Argus.WebService.cs, Reference.cs and Reference.2.cs lack;
+// Message contracts of ArgusWebServiceAPI that Argus.WebService.cs, ListAndQueueMessages.cs and RetrieveAndUpdateMessages.cs do not hold;
 // members and order as ArgusWebServiceAPIClient fills them (generated-proxy pattern, document/literal bare).
 namespace RenleRio.ArgusWebService
 {

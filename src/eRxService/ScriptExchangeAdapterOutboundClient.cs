@@ -1,5 +1,5 @@
 // Client proxy and data contracts of the eRx Script Exchange adapter that Reference.cs and
-// IScriptExchangeAdapterOutbound.Partial.New.cs lack (generated-proxy pattern).
+// IScriptExchangeAdapterOutbound.cs lack (generated-proxy pattern).
 namespace RenleRio.eRxService {
     using System.Runtime.Serialization;
     

@@ -36,7 +36,7 @@ namespace RenleRio.Pcehr
             // Store Document Consent
             registerPCEHRAssertionsDocument documentConsentChildImmunisation = new registerPCEHRAssertionsDocument();
             documentConsentChildImmunisation.type = registerPCEHRAssertionsDocumentType.ACIR;
-            documentConsentChildImmunisation.status = assistedRegistrationVO.getConsentChildImmunisationa();
+            documentConsentChildImmunisation.status = assistedRegistrationVO.getConsentChildImmunisation();
 
             registerPCEHRAssertionsDocument documentConsentOrganDonor = new registerPCEHRAssertionsDocument();
             documentConsentOrganDonor.type = registerPCEHRAssertionsDocumentType.AODR;

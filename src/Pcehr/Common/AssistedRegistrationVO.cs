@@ -226,7 +226,7 @@ namespace RenleRio.Pcehr.Common
         /// <summary>
         /// Maps the childhood immunisation consent flag in the same way as the other consents.
         /// </summary>
-        public registerPCEHRAssertionsDocumentStatus getConsentChildImmunisationa()
+        public registerPCEHRAssertionsDocumentStatus getConsentChildImmunisation()
         {
             if (this.ConsentChildImmunisation == true)
             {

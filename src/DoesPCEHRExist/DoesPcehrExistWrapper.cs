@@ -25,7 +25,7 @@ namespace RenleRio.DoesPCEHRExist
       // The certificate may be null if the validity check fails; it is passed to the client either
       // way.
       X509Certificate2 certificate = PcehrCommon.CreatePcehrSertificate(pcehrVO);
-      CommonPcehrHeader commonString = PcehrCommon.CreatePcehrHeader(pcehrVO);
+      CommonPcehrHeader commonHeader = PcehrCommon.CreatePcehrHeader(pcehrVO);
       var doesPCEHRExistClient = new DoesPCEHRExistClient(new Uri(PcehrVO.GetPcehrExistUrl()),certificate, certificate);
 
       // The callback is added to a process-wide handler and removed in finally. While it is
@@ -34,7 +34,7 @@ namespace RenleRio.DoesPCEHRExist
       ServicePointManager.ServerCertificateValidationCallback += remoteCertificateValidationCallback;
       try
       {
-        doesPCEHRExistResponse doesPCEHRExistResponse = doesPCEHRExistClient.DoesPCEHRExist(commonString);
+        doesPCEHRExistResponse doesPCEHRExistResponse = doesPCEHRExistClient.DoesPCEHRExist(commonHeader);
         // SOAP traffic is logged here and again in finally, so a successful call writes it twice
         // and a failed call writes it twice as well.
         PcehrCommon.logSoap(doesPCEHRExistClient.SoapMessages, "DoesPcehrExist");

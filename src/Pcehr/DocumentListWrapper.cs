@@ -37,8 +37,7 @@ namespace RenleRio.Pcehr
 
             try
             {
-                AdhocQueryResponse pResponse = pGetDocumentListClient.GetDocumentList(pCommonPcehrHeader, pAdhocQueryRequest);
-                return pResponse;
+                return pGetDocumentListClient.GetDocumentList(pCommonPcehrHeader, pAdhocQueryRequest);
             }
             finally
             {
@@ -138,8 +137,7 @@ namespace RenleRio.Pcehr
                 // The full request is logged before sending, so it appears even if the call fails.
                 ZedLog.Log(Extensions.SerializeToXml(pAdhocQueryRequest).OuterXml);
 
-                AdhocQueryResponse pResponse = pGetDocumentListClient.GetDocumentList(pCommonPcehrHeader, pAdhocQueryRequest);
-                return pResponse;
+                return pGetDocumentListClient.GetDocumentList(pCommonPcehrHeader, pAdhocQueryRequest);
             }
             finally
             {

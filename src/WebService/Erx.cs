@@ -33,11 +33,11 @@ namespace RenleRio.WebService
             binding.UseDefaultWebProxy = true;
             // Quotas are parsed through Int16, so any value above 32767 would throw an
             // OverflowException here rather than fail later.
-            binding.ReaderQuotas.MaxDepth = (int)Convert.ToInt16("32", CultureInfo.InvariantCulture);
+            binding.ReaderQuotas.MaxDepth = Convert.ToInt16("32", CultureInfo.InvariantCulture);
             binding.ReaderQuotas.MaxStringContentLength = binding.MaxBufferSize;
-            binding.ReaderQuotas.MaxArrayLength = (int)Convert.ToInt16("32183", CultureInfo.InvariantCulture);
-            binding.ReaderQuotas.MaxBytesPerRead = (int)Convert.ToInt16("4096", CultureInfo.InvariantCulture);
-            binding.ReaderQuotas.MaxNameTableCharCount = (int)Convert.ToInt16("32183", CultureInfo.InvariantCulture);
+            binding.ReaderQuotas.MaxArrayLength = Convert.ToInt16("32183", CultureInfo.InvariantCulture);
+            binding.ReaderQuotas.MaxBytesPerRead = Convert.ToInt16("4096", CultureInfo.InvariantCulture);
+            binding.ReaderQuotas.MaxNameTableCharCount = Convert.ToInt16("32183", CultureInfo.InvariantCulture);
             binding.OpenTimeout = new TimeSpan(0, 0, 15);
             // TimeSpan takes hours, minutes, seconds: 15 gives 15 seconds, 120 gives 2 minutes.
             binding.ReceiveTimeout = new TimeSpan(0, receiveTimeoutSeconds / 60, receiveTimeoutSeconds % 60);

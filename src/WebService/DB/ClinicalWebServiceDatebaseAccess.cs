@@ -466,14 +466,14 @@ namespace RenleRio.WebService.DB
         public List<IMedicationItem> CreateEventMedications(int patientId, int[] medicineIds, int[] medicineClinicalIndicationFlags, int[] medicineIncludeCommentsFlags, List<EsMedicationParams> medicationParams)
         {
             List<IMedicationItem> medicationList;
-            AbstractMedicationListCreator medicationListCreator = new EsMedicationListCreator(_db);
+            EsMedicationListCreator medicationListCreator = new EsMedicationListCreator(_db);
             medicationListCreator.MedicineClinicalIndicationFlags = medicineClinicalIndicationFlags;
             medicationListCreator.MedicineIncludeCommentsFlags = medicineIncludeCommentsFlags;
             // medicationParams is only passed to the creator when there are ids to look up; with
             // none, an empty list is returned.
             if (medicineIds != null && medicineIds.Length > 0)    // null or empty = no current medications
             {
-                ((EsMedicationListCreator)medicationListCreator).medicationParams = medicationParams;
+                medicationListCreator.medicationParams = medicationParams;
 				medicationList = medicationListCreator.createMedications<IMedicationItem>(patientId, medicineIds);
             }
             else

@@ -160,7 +160,7 @@ namespace RenleRio.WebService.DB
          
                 for (int i = 0;diagnosticParams != null && i<diagnosticParams.Count();i++) // a caller may omit the list
                 {
-                    if (((DiagnosticType) Renmera.Common.Utils.NumToEnum<DiagnosticType>(diagnosticParams[i].DiagnosticType)).Equals(diagnosticType)) // If the enum of the DiagnosticType is THE SAME as the requested type
+                    if (Renmera.Common.Utils.NumToEnum<DiagnosticType>(diagnosticParams[i].DiagnosticType).Equals(diagnosticType)) // If the enum of the DiagnosticType is THE SAME as the requested type
                     {
                         typeDirectory.Add(diagnosticParams[i]); // Add the ENTIRE HL7 object
 
@@ -194,7 +194,7 @@ namespace RenleRio.WebService.DB
                 var rx = DiagParams[r];
                 DiagnosticAttachmentType attachmentType = Renmera.Common.Utils.NumToEnum<DiagnosticAttachmentType>( rx.AttachmentType);
                 _ExaminationResult.ExaminationResultRepresentation = rx.NarativeCDA; 
-                DateTime? reportdatetime=(DateTime?) null;
+                DateTime? reportdatetime = null;
                 if (!rx.ReportDate.Equals(""))
                 {
                     reportdatetime = HL7Segment.ConvertHL7DateTimeToDateTime(rx.ReportDate);

@@ -47,9 +47,7 @@ namespace RenleRio.WebService
             var endpointAdress = new EndpointAddress(
                     "http://" + server + ":" + port + "/StandardAdapterService.svc/outbound/basic");
 
-            var client = new eRxService.ScriptExchangeAdapterOutboundClient(binding, endpointAdress);
-
-            return client;
+            return new eRxService.ScriptExchangeAdapterOutboundClient(binding, endpointAdress);
         }
 
         // consent xml element when the value is not blank
@@ -110,8 +108,7 @@ namespace RenleRio.WebService
                     erxScript.Scid = DoctorGetScidFromErx(erxScript.EntityId, erxScript.Server, erxScript.ServerPort);
 
                 // ERX-500&ERX-499 : Send the prescription details to eRx in the background
-                string threadFail = "";
-                threadFail = DoctorSendScriptToErxBackground(erxScript);
+                string threadFail = DoctorSendScriptToErxBackground(erxScript);
 
                 if (threadFail.Trim().Equals(""))
                     ret = "Success:" + erxScript.Scid;

@@ -231,8 +231,7 @@ namespace RenleRio.WebService
                     }
 
                     XmlDocument xml = CDAGenerator.GenerateEventSummary(eventSummary);
-                    string result = xml.OuterXml; 
-                    return result;
+                    return xml.OuterXml;
                 }
                 catch (ValidationException ve2)
                 {

@@ -18,8 +18,7 @@ namespace RenleRio.WebService
             errorMessage = "";
             bool firstRead = false;
             string content_id = System.Guid.NewGuid().ToString().Replace("-", "").ToUpper();
-            int? epId;
-            epId = null;
+            int? epId = null;
             int? doc_id = null;
             // DocumentId fills exactly one of doc_id (referrals) or epId (everything else); the
             // other stays null.

@@ -161,9 +161,8 @@ namespace RenleRio.WebService
                     // Validation failures are caught here so their messages reach errorMessage,
                     // and the method then returns an empty string.
                     var xmlDoc = CDAGenerator.GenerateEReferral(cdaEReferral);
-                    var result = xmlDoc.OuterXml;
 
-                    return result;
+                    return xmlDoc.OuterXml;
                 }
                 catch (ValidationException err)
                 {

@@ -361,8 +361,6 @@ namespace RenleRio.WebService.DB
                                 ent.ValidityDuration = CdaInterval.CreateHigh(new ISO8601DateTime(dtMC, ISO8601DateTime.Precision.Second, TimeZoneInfo.Local.GetUtcOffset(dtMC)));
                             }
 
-                            // This second entitlement, health, is never added to the list.
-                            var health = Nehta.VendorLibrary.CDA.Common.BaseCDAModel.CreateEntitlement();
                             // An 11-character value is treated as a Medicare number and a
                             // 10-character one as an IRN. Any other length leaves ent.Id unset,
                             // but the entitlement is still added.

@@ -97,8 +97,7 @@ namespace RenleRio.WebService.DB
         static List<RequestedService> CreateRequestedService(ClinicalWebServiceDatebaseAccess db, string RequestedServiceIds, ModelType Model)
         {
 
-            var list=  db.CreateDiagnosticInvestigationsRequests(Renmera.Common.Utils.IntArrayFromString(RequestedServiceIds), Model);
-            return list;
+            return db.CreateDiagnosticInvestigationsRequests(Renmera.Common.Utils.IntArrayFromString(RequestedServiceIds), Model);
 
         }
         /// <summary>
@@ -411,8 +410,7 @@ namespace RenleRio.WebService.DB
                     // A malformed base64 attachment throws FormatException here, and this stops
                     // the whole section from being built.
                     var binaryData = Convert.FromBase64String(rx.Attachment);
-                    var key = SaveBlobToFile(binaryData, rx.ReportFileName);
-                    _ExternalData.Path = key;
+                    _ExternalData.Path = SaveBlobToFile(binaryData, rx.ReportFileName);
                     _ExternalData.Caption = rx.ReportName;
                     _PathologyTestResult.TestResultRepresentation = BaseCDAModel.CreateEncapsulatedData();
                     _PathologyTestResult.TestResultRepresentation.ExternalData = _ExternalData;
@@ -563,8 +561,7 @@ namespace RenleRio.WebService.DB
                 {
                     _ExternalData.ExternalDataMediaType = Nehta.VendorLibrary.CDA.Generator.Enums.MediaType.Pdf;
                     var binaryData = Convert.FromBase64String(rx.Attachment);
-                    var key = SaveBlobToFile(binaryData, rx.ReportFileName);
-                    _ExternalData.Path = key;
+                    _ExternalData.Path = SaveBlobToFile(binaryData, rx.ReportFileName);
                     _ExternalData.Caption = rx.ReportName;
 
                     _OtherTestResult.ReportContent.ExternalData = _ExternalData;

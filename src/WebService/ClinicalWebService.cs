@@ -97,8 +97,8 @@ namespace RenleRio.WebService
             var response = new GenericCdaResponse();
 
             string message;
-            var ssb = new ReferralBuilder();
-            response.CdaAsXml = ssb.BuildCdaReferral(commonParam, referralParam, out message);
+            var referralBuilder = new ReferralBuilder();
+            response.CdaAsXml = referralBuilder.BuildCdaReferral(commonParam, referralParam, out message);
             response.CdaAsHtml = TransformCdaToHtml(response.CdaAsXml);
             response.ErrorMessage = message;
             Renmera.Common.ZedLog.Log(Renmera.Common.LogCategory.PCEHR_TRANSACTIONS, "Referral Result XML");
@@ -892,9 +892,9 @@ namespace RenleRio.WebService
 
             try
             {
-                RegisterPCEHRWrapper retrieve = new RegisterPCEHRWrapper();
+                RegisterPCEHRWrapper register = new RegisterPCEHRWrapper();
 
-                Nehta.VendorLibrary.PCEHR.RegisterPCEHR.registerPCEHRResponse registerPCEHRResponse = retrieve.RegisterPCEHR(port, registrationId, attachment);
+                Nehta.VendorLibrary.PCEHR.RegisterPCEHR.registerPCEHRResponse registerPCEHRResponse = register.RegisterPCEHR(port, registrationId, attachment);
                 response.response = registerPCEHRResponse;
             }
             catch (PcehrException ex)

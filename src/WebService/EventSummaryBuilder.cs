@@ -154,10 +154,10 @@ namespace RenleRio.WebService
                 // share.
                 _immunisationIds = ImmunisationId.MakeImmunisationIds(esParam.ImmunisationIdsEncounterIDs, esParam.ImmunisationIdsImmunisationCounts, esParam.ImmunisationIdsImmunisationTypeIds, esParam.ImmunisationIdsSegmentIDs);
                 eventSummary.ShowAdministrativeObservationsNarrativeAndTitle = false;
-                DateTime val = DateTime.Now;
+                DateTime now = DateTime.Now;
                 // The creation time is recorded to the second, with the local UTC offset taken at
                 // that same moment.
-                eventSummary.DocumentCreationTime = new ISO8601DateTime(val, ISO8601DateTime.Precision.Second, TimeZoneInfo.Local.GetUtcOffset(val));
+                eventSummary.DocumentCreationTime = new ISO8601DateTime(now, ISO8601DateTime.Precision.Second, TimeZoneInfo.Local.GetUtcOffset(now));
                 using (ClinicalWebServiceDatebaseAccess db = new ClinicalWebServiceDatebaseAccess(commonParam.ServerPort))
                 {
                     PopulateCdaCommon(db, esParam.ClinicCode, esParam.DoctorCode, esParam.DoctorOccupation, commonParam.mandatorySectionsOnly);
@@ -233,11 +233,11 @@ namespace RenleRio.WebService
                     XmlDocument xml = CDAGenerator.GenerateEventSummary(eventSummary);
                     return xml.OuterXml;
                 }
-                catch (ValidationException ve2)
+                catch (ValidationException ve)
                 {
                     // Validation failures, including the procedure date check above, return their
                     // combined messages as errorMessage.
-                    errorMessage = ve2.GetMessagesString();
+                    errorMessage = ve.GetMessagesString();
                     ZedLog.Log(LogCategory.Error, errorMessage);
                 }
             }

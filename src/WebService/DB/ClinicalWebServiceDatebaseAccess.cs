@@ -940,7 +940,7 @@ namespace RenleRio.WebService.DB
 							severity = severity.Equals("") ? "" : severityarray[int.Parse(severity)];
 							var comments = (reader.GetString(reader.GetOrdinal("ALLERGY_NOTES")) ?? "").Trim();
 							var snomedManifestation = (reader.GetString(reader.GetOrdinal("CM_CONCEPT_ID")) ?? "").Trim();
-							var aretypeaintcode = (reader.GetString(reader.GetOrdinal("ART_CONCEPT_ID")) ?? "").Trim();
+							var reactionTypeCode = (reader.GetString(reader.GetOrdinal("ART_CONCEPT_ID")) ?? "").Trim();
 
 							// A reaction with neither coded text nor free text is recorded as
 							// "Unspecified", so a manifestation is always emitted.
@@ -949,7 +949,7 @@ namespace RenleRio.WebService.DB
 								reactionText = "Unspecified";
 							}
 
-							if (!string.IsNullOrEmpty(reactionText) || !string.IsNullOrEmpty(snomedManifestation) || !string.IsNullOrEmpty(aretypeaintcode))
+							if (!string.IsNullOrEmpty(reactionText) || !string.IsNullOrEmpty(snomedManifestation) || !string.IsNullOrEmpty(reactionTypeCode))
 							{
 								reaction.ReactionEvent = BaseCDAModel.CreateReactionEvent();
 								reaction.ReactionEvent.Manifestations = new List<ICodableText>();
@@ -967,9 +967,9 @@ namespace RenleRio.WebService.DB
 									manifestation.CodeSystemVersion = reader.GetString(reader.GetOrdinal("CODE_SYSTEM_VERSION")).Trim().Trim('\0');
 								}
 								reaction.ReactionEvent.Manifestations.Add(manifestation);
-								if (!string.IsNullOrEmpty(aretypeaintcode))
+								if (!string.IsNullOrEmpty(reactionTypeCode))
 								{
-									reaction.ReactionEvent.ReactionType = BaseCDAModel.CreateCodableText(aretypeaintcode, CodingSystem.Snomed, reactionSubText, reactionSubText);
+									reaction.ReactionEvent.ReactionType = BaseCDAModel.CreateCodableText(reactionTypeCode, CodingSystem.Snomed, reactionSubText, reactionSubText);
 									reaction.ReactionEvent.ReactionType.CodeSystemVersion = reader.GetString(reader.GetOrdinal("CODE_SYSTEM_VERSION")).Trim().Trim('\0');
 								}
 							}
@@ -1072,23 +1072,23 @@ namespace RenleRio.WebService.DB
 			// Strip the line breaks from the query
 			requestedServiceSql = requestedServiceSql.Replace("\r\n", "");
 
-			using (DbCommand cmdCdaJan = _db.getClinicalCommand(requestedServiceSql))
+			using (DbCommand command = _db.getClinicalCommand(requestedServiceSql))
 			{
-				using (var resCdaJan = cmdCdaJan.ExecuteReader())
+				using (var reader = command.ExecuteReader())
 				{
-					while (resCdaJan.Read())
+					while (reader.Read())
 					{
-						string refType = resCdaJan.GetString(resCdaJan.GetOrdinal("REF_TYPE")).Trim().Trim('\0');
+						string refType = reader.GetString(reader.GetOrdinal("REF_TYPE")).Trim().Trim('\0');
 						string refText = "";
 						// Type "P" reads the pathology text, and every other type reads the
 						// radiology text.
 						if (refType.ToUpper().Equals("P"))
 						{
-							refText = resCdaJan.GetString(resCdaJan.GetOrdinal("TEST_TEXT_PATHOLOGY")).Trim().Trim('\0');
+							refText = reader.GetString(reader.GetOrdinal("TEST_TEXT_PATHOLOGY")).Trim().Trim('\0');
 						}
 						else
 						{
-							refText = resCdaJan.GetString(resCdaJan.GetOrdinal("TEST_TEXT_RADIOLOGY")).Trim().Trim('\0');
+							refText = reader.GetString(reader.GetOrdinal("TEST_TEXT_RADIOLOGY")).Trim().Trim('\0');
 						}
 						RequestedService requestedService;
 
@@ -1108,7 +1108,7 @@ namespace RenleRio.WebService.DB
 
 						// Both the request time and the scheduled date are taken from the
 						// encounter start, because the referral has no date of its own here.
-						DateTime startDate = resCdaJan.GetDateTime(resCdaJan.GetOrdinal("START_DATETIME"));
+						DateTime startDate = reader.GetDateTime(reader.GetOrdinal("START_DATETIME"));
 						requestedService.RequestedServiceDateTime = new ISO8601DateTime(startDate,
 							ISO8601DateTime.Precision.Second, TimeZoneInfo.Local.GetUtcOffset(startDate));
 						requestedService.ServiceBookingStatus = EventTypes.Requested;

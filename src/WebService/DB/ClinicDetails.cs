@@ -28,7 +28,7 @@ namespace RenleRio.WebService.DB
         /// </summary>
         public List<Identifier> CreateClinicHpiOIdentifierList()
         {
-            return new List<Identifier> { BaseCDAModel.CreateHealthIdentifier(default(HealthIdentifierType), ClinicHpiO) };
+            return new List<Identifier> { BaseCDAModel.CreateHealthIdentifier(HealthIdentifierType.HPIO, ClinicHpiO) };
         }
     }
 }

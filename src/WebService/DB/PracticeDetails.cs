@@ -25,7 +25,7 @@ namespace RenleRio.WebService.DB
         /// </summary>
         public List<Identifier> CreatePracticeHpiOIdentifierList()
         {
-            return new List<Identifier> { BaseCDAModel.CreateHealthIdentifier(default(HealthIdentifierType), PracticeHpiO) };
+            return new List<Identifier> { BaseCDAModel.CreateHealthIdentifier(HealthIdentifierType.HPIO, PracticeHpiO) };
         }
     }
 }

@@ -27,10 +27,10 @@ namespace RenleRio
                     store.Open(OpenFlags.ReadWrite);
                     try
                     {
-                        X509CrlUtils.CRL_CONTEXT[] rootCAs = X509CrlUtils.getCrlsByIssuer(store, X509CertificateUtils.certTestRootIssuerName);
+                        X509CrlUtils.CRL_CONTEXT[] rootCaCrls = X509CrlUtils.getCrlsByIssuer(store, X509CertificateUtils.certTestRootIssuerName);
                         // A return of DateTime.MinValue means a download is needed now; any other
                         // value is the earliest next-update time.
-                        DateTime crlExpires = crlNeedsUpdate(rootCAs);
+                        DateTime crlExpires = crlNeedsUpdate(rootCaCrls);
                         if (crlExpires.Equals(DateTime.MinValue))
                         {
                             if (updateCRL(store))

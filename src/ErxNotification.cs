@@ -97,14 +97,14 @@ namespace RenleRio
             ZedLog.Log(LogCategory.Debug, "ErxNotification EntityId=" + erxEntityId);
             ZedLog.Log(LogCategory.Debug, "ErxNotification erxServer=" + erxServer);
             ZedLog.Log(LogCategory.Debug, "ErxNotification erxPort=" + erxPort);
-            Erx Erx = new Erx();
+            Erx erx = new Erx();
             int requestCount = 0;
             // requestCount++ < 5 compares before incrementing, so the body runs at most six times
             // (counts 0 to 5).
             do
             {
                 string notificationPayload = 
-                    Erx.DoctorRequestNotificationListFromErx(erxEntityId, 
+                    erx.DoctorRequestNotificationListFromErx(erxEntityId, 
                                                              erxServer, 
                                                              erxPort);
 
@@ -121,7 +121,7 @@ namespace RenleRio
                     if (operationStatus.Equals("Success", 
                                                StringComparison.CurrentCultureIgnoreCase))
                     {
-                        Erx.DoctorSendNotificationAcknowledgementToErx(erxEntityId, 
+                        erx.DoctorSendNotificationAcknowledgementToErx(erxEntityId, 
                                                                        erxServer, 
                                                                        erxPort, 
                                                                        batchToken, 

@@ -182,29 +182,29 @@ namespace RenleRio
         /// </summary>
         public bool IsAnythingInQueue()
         {
-            bool myBool;
+            bool hasJobs;
 
             using (DbCommand cmd = _db.getClinicalCommand(SqlQueueCount))
             {
                 using (DbDataReader reader = cmd.ExecuteReader())
                 {
-                    myBool = reader.Read();
+                    hasJobs = reader.Read();
 
-                    if (myBool)
+                    if (hasJobs)
                     {
-                        myBool = reader.GetInt32(reader.GetOrdinal("QueueCount")) > 0;
+                        hasJobs = reader.GetInt32(reader.GetOrdinal("QueueCount")) > 0;
                     }
 
                     reader.Close();
                 }
             }
 
-            if (myBool)
+            if (hasJobs)
             {
                 ZedLog.Log(LogCategory.MethodTrace, "IsAnythingInQueue returning true");
             }
 
-            return myBool;
+            return hasJobs;
 
         }
 
@@ -535,10 +535,10 @@ namespace RenleRio
                         recipient.EsendTransport = reader2.IsDBNull(type) ? 0 : reader2.GetInt32(type);
                         
                         var transportType = reader2.GetOrdinal("TRANSPORT_TYPE");
-                        var xxx = reader2.IsDBNull(transportType) ? 0 : reader2.GetInt32(transportType);
+                        var transportTypeId = reader2.IsDBNull(transportType) ? 0 : reader2.GetInt32(transportType);
                         // A TRANSPORT_TYPE of 1 selects secure messaging. Null and every other
                         // value fall back to Legacy.
-                        recipient.TransportType = xxx == 1 ? TransportType.SecureMessaging : TransportType.Legacy;
+                        recipient.TransportType = transportTypeId == 1 ? TransportType.SecureMessaging : TransportType.Legacy;
 
                         var eSendType = (reader2.GetString(reader2.GetOrdinal("ESEND_TYPE")) ?? "").ToLower();
 
@@ -898,7 +898,7 @@ namespace RenleRio
         {
             GetLocks();
 
-            var ar = new List<JobDetails>();
+            var jobs = new List<JobDetails>();
             string query = string.Format(SqlGetLocks, Environment.MachineName,
                              Process.GetCurrentProcess().Id, Thread.CurrentThread.ManagedThreadId);
 
@@ -918,7 +918,7 @@ namespace RenleRio
                         int jobTypeId = reader.GetInt32(iJobTypeId);
                         int retriesLeft = reader.GetInt32(iRetriesLeft);
 
-                        ar.Add(new JobDetails(jobId, retriesLeft, (JobType)jobTypeId));
+                        jobs.Add(new JobDetails(jobId, retriesLeft, (JobType)jobTypeId));
 
                         hasData = reader.Read();
                     }
@@ -927,7 +927,7 @@ namespace RenleRio
                 }
             }
 
-            return ar;
+            return jobs;
         }
 
         public void SetJobStatus(int jobId, int status)

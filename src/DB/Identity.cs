@@ -39,10 +39,10 @@ namespace RenleRio.DB
                 if (sqlCommand != null)
                     sqlCommand.Parameters.AddWithValue("@IdName", generatorName ?? "");
 
-                using (DbDataReader resultadoConsulta = cmd.ExecuteReader())
+                using (DbDataReader reader = cmd.ExecuteReader())
                 {
-                    if (resultadoConsulta.Read())
-                        result = resultadoConsulta.GetInt32(0);
+                    if (reader.Read())
+                        result = reader.GetInt32(0);
                 }
             }
 

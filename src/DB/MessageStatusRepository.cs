@@ -109,15 +109,15 @@ namespace RenleRio.DB
         /// </summary>
         private static bool IsPositiveAck(ArgusStatus argusStatus)
         {
-            bool blnPositiveNAck = false;
+            bool blnPositiveAck = false;
             switch (argusStatus)
             {
                 case ArgusStatus.ACKNOWLEDGED	:
-                    blnPositiveNAck = true;
+                    blnPositiveAck = true;
                     break;
             }
 
-            return blnPositiveNAck;
+            return blnPositiveAck;
         }
 
         /// <summary>
@@ -129,9 +129,9 @@ namespace RenleRio.DB
         public static void UpdateSMDDocumentWithNewStatus(List<ArgusSMDMessageStatus> newMessageStatusLst)
         {
             string updateSqlStatement = "UPDATE OUTBOX_TRACKING SET TRANSPORT_UPDATE_DATE =@TransportUpdateDate, TRANSPORT_STATUS=@TransportStatus, ACK_MESSAGE=@AckMessage WHERE ARGUS_MESSAGE_ID=@ArgusMessageId ";
-            // Despite its name, this statement is also used for positive PCEHR acks. Only the
-            // value of @Successful differs.
-            string negativeAckUpdSqnStatement =
+            // Used for negative acks and for positive PCEHR acks. Only the value of @Successful
+            // differs.
+            string ackUpdateSqlStatement =
             "UPDATE OUTBOX_TRACKING SET TRANSPORT_UPDATE_DATE =@TransportUpdateDate, ACKNOWLEDGED = @Acknowledged, TRANSPORT_STATUS=@TransportStatus, SUCCESSFUL=@Successful, ACK_MESSAGE=@AckMessage  WHERE ARGUS_MESSAGE_ID=@ArgusMessageId ";
             
             string updateSql;
@@ -152,13 +152,13 @@ namespace RenleRio.DB
 
                     if (IsNegativeAck(newMessageStatus.MessageStatus) )
                     {
-                        updateSql = negativeAckUpdSqnStatement;
+                        updateSql = ackUpdateSqlStatement;
                         successful = "N";
 
                     }
                     else if (IsPositiveAck(newMessageStatus.MessageStatus) && newMessageStatus.IsPcehrMode)
                     {
-                        updateSql = negativeAckUpdSqnStatement;
+                        updateSql = ackUpdateSqlStatement;
                         successful = "Y";
                     }
                     else

@@ -93,7 +93,6 @@ namespace RenleRio
                 "http://nehtademo.managed.entrust.com/CRLs/NEHTADEMOSub.crl"));
             try
             {
-                StreamReader reader = new StreamReader(data);                
                 TemporaryFile tf = new TemporaryFile();
                 // The response is copied to a temporary file because the import step takes a file
                 // path.

@@ -229,11 +229,9 @@ namespace RenleRio
                         string blob = reader.GetString(reader.GetOrdinal("DATA"));
                         ZedLog.Log("ProcessQueue blob read :" + blob);
 
-                        const XmlNodeType noType = XmlNodeType.Element;
-                        XmlParserContext context = null;
                         // The fragment is parsed as element content, so the blob may hold just an
                         // element without an XML declaration.
-                        var xmlReader = new XmlTextReader(blob, noType, context);
+                        var xmlReader = new XmlTextReader(blob, XmlNodeType.Element, null);
 
                         if (xmlReader.Read())
                         {

@@ -32,7 +32,7 @@ namespace RenleRio.DB
             string address = "";
             for (int i = 0; i < EmailStatements.Count; i++)
             {
-                EmailStatement es = (EmailStatement)EmailStatements[i];
+                EmailStatement es = EmailStatements[i];
                 if (mode.Equals(MailMode.SucceedEmail) && (es.EmailIfSuccess))
                 {
                     // Entries with an empty address still add a separator, so "a;;b" is possible.

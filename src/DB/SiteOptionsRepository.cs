@@ -57,8 +57,8 @@ namespace RenleRio.DB
                             // Strips trailing slashes before appending the service path so no
                             // double slash appears.
                             ret.Uri = dbr.GetString(dbr.GetOrdinal("ARGUS_SMD_URI")).Trim().Trim('/') + "/ArgusWebServiceAPI/ArgusWebServiceAPI";
-                            ret.Username = dbr.GetString(dbr.GetOrdinal("ARGUS_SMD_USERNAME")).Trim().Trim();
-                            ret.Password = dbr.GetString(dbr.GetOrdinal("ARGUS_SMD_PASSWORD")).Trim().Trim();  
+                            ret.Username = dbr.GetString(dbr.GetOrdinal("ARGUS_SMD_USERNAME")).Trim();
+                            ret.Password = dbr.GetString(dbr.GetOrdinal("ARGUS_SMD_PASSWORD")).Trim();  
                         }
                         else
                         {

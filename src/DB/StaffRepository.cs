@@ -36,7 +36,7 @@ namespace RenleRio.DB
                     {
                         if (dbr.Read())
                         {
-                            username = dbr.GetString(dbr.GetOrdinal("USER_NAME")).Trim().Trim();
+                            username = dbr.GetString(dbr.GetOrdinal("USER_NAME")).Trim();
                         }
                     }
                 }  

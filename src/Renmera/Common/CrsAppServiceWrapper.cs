@@ -103,7 +103,6 @@ namespace Renmera.Common
             int loadFrom = 0;
             int dataSize = -1;
             string outXml = null;
-            byte[] buffer = null;
             byte[] data = new byte[0];
             List<byte> dataList = new List<byte>();
             BinaryFileClient client = NewClient(serverPort);
@@ -126,8 +125,7 @@ namespace Renmera.Common
                 CloseClient(client);
             }
 
-            buffer = dataList.ToArray();
-            return buffer;
+            return dataList.ToArray();
         }
 
 

@@ -430,8 +430,8 @@ namespace RenleRio
                                         "AND PCEHR_UPLOAD_STATUS IN ({1}, {2}, {3}) " +
                                         "AND REFERRAL_ID <> {4} " +
                                         "ORDER BY VERSION_NUMBER DESC",
-                                        job.DocumentSetId, 1,
-                                        3, 4,
+                                        job.DocumentSetId, (int)PcehrUploadStatus.pesUploaded,
+                                        (int)PcehrUploadStatus.pesDeleted, (int)PcehrUploadStatus.pesDeleteFailed,
                                         (job.ReferralId == null) ? 0 : (int)job.ReferralId);
             }
             else
@@ -443,8 +443,8 @@ namespace RenleRio
                                         "AND PCEHR_UPLOAD_STATUS IN ({1}, {2}, {3}) " +
                                         "AND DOCUMENT_ID <> {4} " +
                                         "ORDER BY VERSION_NUMBER DESC",
-                                        job.DocumentSetId, 1,
-                                        3, 4,
+                                        job.DocumentSetId, (int)PcehrUploadStatus.pesUploaded,
+                                        (int)PcehrUploadStatus.pesDeleted, (int)PcehrUploadStatus.pesDeleteFailed,
                                         (job.DocumentId == null) ? 0 : (int)job.DocumentId);
             }
 
@@ -536,7 +536,7 @@ namespace RenleRio
                         var transportTypeId = reader2.IsDBNull(transportType) ? 0 : reader2.GetInt32(transportType);
                         // A TRANSPORT_TYPE of 1 selects secure messaging. Null and every other
                         // value fall back to Legacy.
-                        recipient.TransportType = transportTypeId == 1 ? TransportType.SecureMessaging : TransportType.Legacy;
+                        recipient.TransportType = transportTypeId == (int)TransportType.SecureMessaging ? TransportType.SecureMessaging : TransportType.Legacy;
 
                         var eSendType = (reader2.GetString(reader2.GetOrdinal("ESEND_TYPE")) ?? "").ToLower();
 
@@ -956,13 +956,13 @@ namespace RenleRio
 
             if (toRetry)
             {
-                cmdText = string.Format(SqlSetJobCompleted, jobId, 0);
+                cmdText = string.Format(SqlSetJobCompleted, jobId, (int)JobStatus.Waiting);
             }
             else
             {
                 cmdText = isSuccess ? 
-                    string.Format(SqlSetJobCompleted, jobId, 2) : 
-                    string.Format(SqlSetJobCompleted, jobId, 3);
+                    string.Format(SqlSetJobCompleted, jobId, (int)JobStatus.Complete) : 
+                    string.Format(SqlSetJobCompleted, jobId, (int)JobStatus.Error);
             }
 
             ZedLog.Log("SetJobCompleted sql=" + cmdText);

@@ -48,10 +48,10 @@ namespace RenleRio.Messaging.Argus
         public string MessageStatusReason { get; set; }
 
         /// <summary>
-        /// Despite the name, this sets MessageStatus, not MessageId, by converting the description
+        /// Sets MessageStatus, not MessageId, by converting the description
         /// into an ArgusStatus value.
         /// </summary>
-        public void setMessageIdByDescription(String statusDesc)
+        public void setMessageStatusByDescription(String statusDesc)
         {
             ArgusStatus status = Utils.ConvertStringToEnum<ArgusStatus>(statusDesc);
             this.MessageStatus = status;

@@ -714,7 +714,7 @@ namespace RenleRio.Messaging.Argus
 
                         //Get status code:
                         string statusFieldVal = parseArgusStatusFromXML(messageStatus.ToString());
-                        messageStatusResult.setMessageIdByDescription(statusFieldVal);
+                        messageStatusResult.setMessageStatusByDescription(statusFieldVal);
                         
                         // An error description is looked up only for statuses that map to ERROR.
                         // For other statuses the reason is left unset.

@@ -738,13 +738,13 @@ namespace RenleRio
             // Message
             MessageHeaderSegment hdr = msg.New();
             hdr.SendingApplication = "Renmera v" + _db.GetRenmeraVersion();
-            string hp1 = "";
-            string hp2 = "";
-            string hp3 = "";
-            string hp4 = "";
+            string practiceHpio = "";
+            string practiceName = "";
+            string orgTypeCode = "";
+            string orgServiceCode = "";
 
-            _db.getPracticeDetails(ref hp1, ref hp2, ref hp3, ref hp4);
-            hdr.SendingHpiOFacility = hp1;
+            _db.getPracticeDetails(ref practiceHpio, ref practiceName, ref orgTypeCode, ref orgServiceCode);
+            hdr.SendingHpiOFacility = practiceHpio;
             hdr.ReceivingHpiOFacility = messageRecipient.HpiO;
             hdr.ReceivingApplication = messageRecipient.OrganisationName;
 

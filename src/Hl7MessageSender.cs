@@ -493,35 +493,35 @@ namespace RenleRio
 
             List<CompressionFileDetail> cdaFiles = Compression.UnzipFile(documentCdaZip);
             string hpii = "";
-            string title = "";
-            string name = "";
-            string practiceName = "";
+            string familyName = "";
+            string givenName = "";
+            string personTitle = "";
 
             // A doctor code of "???" together with a PCEHR user name means the approver details
             // come from that user rather than from a doctor record.
             if (job.DoctorCode.Trim().Equals("???") && !job.PCEHR_UserName.Trim().Equals(""))
             {
-                hpii = _db.getUserDetails(job.PCEHR_UserName, ref title, ref name, ref practiceName);
+                hpii = _db.getUserDetails(job.PCEHR_UserName, ref familyName, ref givenName, ref personTitle);
             }
             else
             {
-                hpii = _db.getDoctorDetails(job.DoctorCode, ref title, ref name, ref practiceName);
+                hpii = _db.getDoctorDetails(job.DoctorCode, ref familyName, ref givenName, ref personTitle);
             }
 
-            List<string> practiceNames = null;
-            if (!string.IsNullOrEmpty(practiceName))
+            List<string> personTitles = null;
+            if (!string.IsNullOrEmpty(personTitle))
             {
-                practiceNames = new List<string>() { practiceName };
+                personTitles = new List<string>() { personTitle };
             }
 
 
             CDAPackage package = new CDAPackage(new Approver()
             {
                 PersonId = new System.Uri("http://ns.electronichealth.net.au/id/hi/hpii/1.0/" + hpii),
-                PersonFamilyName = title,
-                PersonGivenNames = new List<string>() { name },
+                PersonFamilyName = familyName,
+                PersonGivenNames = new List<string>() { givenName },
                 PersonNameSuffixes = new List<string>(),
-                PersonTitles = practiceNames
+                PersonTitles = personTitles
             });
 
             foreach (CompressionFileDetail compressionFileDetail in cdaFiles)

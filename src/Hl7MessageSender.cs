@@ -438,7 +438,7 @@ namespace RenleRio
         }
 
 
-        public string getUUIDForOID(Match m)
+        public string getOIDForUUID(Match m)
         {
             // Replace UUID with OID
             pcehrDocumentId = XdsMetadataHelper.UuidToOid(m.Value);
@@ -446,10 +446,10 @@ namespace RenleRio
             return pcehrDocumentId;
         }
 
-        public string getUUIDForOIDTag(Match m)
+        public string getOIDForUUIDTag(Match m)
         {
 
-            MatchEvaluator meval = new MatchEvaluator(getUUIDForOID);
+            MatchEvaluator meval = new MatchEvaluator(getOIDForUUID);
             string strRegEx = @"\w{8}-\w{4}-\w{4}-\w{4}-\w{12}";
 
             Regex rx = new Regex(strRegEx);
@@ -533,7 +533,7 @@ namespace RenleRio
                     string originalValue = Encoding.UTF8.GetString(compressionFileDetail.FileData);
 
                     // need to create OID for each iteration, so cannot reposition this statement outside of for loop
-                    MatchEvaluator meval = new MatchEvaluator(getUUIDForOIDTag);
+                    MatchEvaluator meval = new MatchEvaluator(getOIDForUUIDTag);
                     // Only the first <id root="UUID"/> element is rewritten, because the count is
                     // 1. In the generated document that is taken to be the document's own id, and
                     // the rest are left alone.

@@ -958,9 +958,9 @@ namespace RenleRio
                 ProviderSegment fromRef = msg.AddProviderSegment(Role.Referring, treating);
 
                 ZedLog.Log("BuildReferralMessage to");
-                ProviderSegment toRef = msg.AddProviderSegment(Role.ReferredTo, from);
+                msg.AddProviderSegment(Role.ReferredTo, from);
 
-                ProviderSegment toRef3 = msg.AddProviderSegment(Role.IntendedRecipient, from);
+                msg.AddProviderSegment(Role.IntendedRecipient, from);
 
                 ZedLog.Log("BuildReferralMessage patient");
                 PatientSegment patient = msg.AddPatientSegment();
@@ -987,7 +987,7 @@ namespace RenleRio
                 {
                     if (i < 5)
                     {
-                        Provider copyTo = _db.GetReferralDoctorDetails((MessageRecipient)job.CopyToRecipients[i]);
+                        Provider copyTo = _db.GetReferralDoctorDetails(job.CopyToRecipients[i]);
                         if (copyTo != null)
                         {
                             obc.AddCopyToProviderName(copyTo);
@@ -1086,9 +1086,9 @@ namespace RenleRio
             ProviderSegment fromRef = msg.AddProviderSegment(Role.Referring, treating);
 
             ZedLog.Log("BuildLetterMessage to");
-            ProviderSegment toRef = msg.AddProviderSegment(Role.ReferredTo, from);
+            msg.AddProviderSegment(Role.ReferredTo, from);
 
-            ProviderSegment toRef3 = msg.AddProviderSegment(Role.IntendedRecipient, from);
+            msg.AddProviderSegment(Role.IntendedRecipient, from);
 
             ZedLog.Log("BuildLetterMessage patient");
             PatientSegment patient = msg.AddPatientSegment();
@@ -1116,7 +1116,7 @@ namespace RenleRio
             {
                 if (i < 5)
                 {
-                    Provider copyTo = _db.GetReferralDoctorDetails((MessageRecipient)job.CopyToRecipients[i]);
+                    Provider copyTo = _db.GetReferralDoctorDetails(job.CopyToRecipients[i]);
                     if (copyTo != null)
                     {
                         obc.AddCopyToProviderName(copyTo);

@@ -158,7 +158,6 @@ namespace RenleRio.Messaging.Argus
                 
                 XDocument doc = XDocument.Parse(xmlResult);
                 string[] results = doc.Descendants("result").Select(field => field.Value).ToArray();
-                string[] _serviceCategories = doc.Descendants("servicecategory").Select(field => field.Value).ToArray();
             
                 // Expects exactly one result element per category sent. Any other count is logged
                 // and treated as a failure.
@@ -639,12 +638,8 @@ namespace RenleRio.Messaging.Argus
         /// </summary>
         public List<ArgusSMDMessageStatus> GetMessageStatusList(List<ArgusSMDMessageStatus> messagesStatus)
         {
-            List<ArgusSMDMessageStatus> messageStatusListResults = null;
-            String messageIds = "";
-            messageIds = string.Join("|", messagesStatus.Select(s => s.MessageId).ToArray());
-            messageStatusListResults = GetMessageStatus(messageIds);
-      
-            return messageStatusListResults;
+            String messageIds = string.Join("|", messagesStatus.Select(s => s.MessageId).ToArray());
+            return GetMessageStatus(messageIds);
         }
 
         private string parseArgusStatusFromXML(string messageDescXML)

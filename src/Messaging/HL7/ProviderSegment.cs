@@ -152,16 +152,15 @@ namespace RenleRio.Messaging.HL7
             }
             set
             {
-                string pNum = value;
                 // A null or empty value is ignored. An existing provider-number repeat is
                 // overwritten, so there is at most one.
-                if (!string.IsNullOrEmpty(pNum))
+                if (!string.IsNullOrEmpty(value))
                 {
                     int? freeSlot = FindProviderNumberSlot();
                     if (freeSlot == null)
                         freeSlot = FieldRepeatFreeSlot(7);
 
-                    SetField(7, (int) freeSlot, 1, pNum);
+                    SetField(7, (int) freeSlot, 1, value);
                     SetField(7, (int)freeSlot, 2, "AUSHICPR");
                 }
             }
@@ -194,15 +193,14 @@ namespace RenleRio.Messaging.HL7
             }
             set
             {
-                string hpiI = value;
                 // The setter reuses the matching repeat when there is one, otherwise the next free
                 // repeat. A null or empty value leaves field 7 unchanged.
-                if (!string.IsNullOrEmpty(hpiI))
+                if (!string.IsNullOrEmpty(value))
                 {
                     int? freeSlot = FindHpiISlot();
                     if (freeSlot == null)
                         freeSlot = FieldRepeatFreeSlot(7);
-                    SetField(7, (int)freeSlot, 1, hpiI);
+                    SetField(7, (int)freeSlot, 1, value);
                     SetField(7, (int)freeSlot, 2, "NPI");
                     SetField(7, (int)freeSlot, 3, "AUSHIC");
                 }
